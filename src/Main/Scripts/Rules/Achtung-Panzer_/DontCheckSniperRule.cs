@@ -1,0 +1,84 @@
+/**
+ * A rule is an entity which may perform an action on a counter or a location.
+ * Therefore, a rule encapsulates a command. Each rule monitors phase flow and raises (input) events. 
+ * Each phase controller has a set of phase rules and manages the input events.
+ */
+public class DontCheckSniperRule : AbstractPhaseRule
+{
+	public DontCheckSniperRule(Phase phase_, WW2TEvent ww2tEvent_) : base(phase_)
+	{
+		ww2tEvent = ww2tEvent_;	
+		priority = 160;
+	}
+	
+	/**
+	 * Overridden; calls the base initialization.
+	 */
+	public override void IsInitialized()
+	{		
+		base.IsInitialized();	
+	}	
+	
+	/**
+	 * Test if GUI Actor is able to show the button.
+	 */
+	public override bool Test_UI(string actor)
+	{					    	
+		bool bCanDo = Test(actor);
+		
+    	if (bCanDo)
+		{
+			vM.Display("EnableButton", "Skip Check");
+			tooltip = "Skip Sniper Check";
+		}
+		else
+		{
+			vM.Display("DisableButton", "Skip Check");
+		}	
+
+		return bCanDo;		
+	}
+	
+	/**
+	 * Test if actor is able to execute the rule.
+	 */
+	public override bool Test(string actor)
+	{
+		canDo = base.Test(actor);
+		
+		return canDo;
+	}
+	
+	/**
+	 * Execute the rule.
+	 */
+	public bool Command_DontCheckSniper(string actor)
+	{	
+		bool bClear = Test(actor);
+		if (bClear)
+		{
+			if (actor == ww2t.guiActor)
+			{
+				ww2t.game.PlaySound(2);
+			}
+			
+			ww2tEvent.Free();							
+		}
+		else
+		{			
+			vM.Log(tooltip, Game.LOG_TYPE_ERROR);
+		}
+		
+		return bClear;
+	}
+	
+	/**
+	 * Ask if actor can execute the rule.
+	 */
+	public bool Command_AskCanDontCheckSniper(string actor, string item)
+	{
+		ShowTooltip(actor, item);	
+		
+		return true;
+	}
+}
