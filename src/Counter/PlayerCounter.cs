@@ -86,7 +86,7 @@ public class PlayerCounter : Counter {
         return ww2t.scenario.turn >= setupCondition.turn && owner == ww2t.scenario.attacker;
     }
 
-    public void Report (object[] parameters) {
+    public void Report (params object[] parameters) {
         string method = string.Empty;
         foreach (object param in parameters) {
             method += param + ",";

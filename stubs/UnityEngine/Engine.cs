@@ -18,6 +18,8 @@ namespace UnityEngine {
 		public static float deltaTime = 0.1f;
 
 		public static IEnumerable<GameObject> Roots { get { return roots.ToList(); } }
+		public static GameObject NewPrefab(string name) { return new GameObject(name, false); }
+		public static void Spawn(GameObject go) { go.prefab = false; roots.Add(go); go.Activate(); }
 
 		public static object Call(object target, string method, params object[] args) {
 			for (Type t = target.GetType(); t != null; t = t.BaseType) {
@@ -66,6 +68,8 @@ namespace UnityEngine {
 			kept.Clear(); coroutines.Clear(); invokes.Clear(); started.Clear();
 			Time.time = 0; Time.frameCount = 0;
 			Application.loadedLevel = 0;
+			Input.Reset();
+			EventSystems.EventSystem.current = null;
 		}
 	}
 
@@ -77,7 +81,7 @@ namespace UnityEngine {
 	}
 
 	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor, WebGLPlayer }
-	public enum SystemLanguage { English, German, French, Spanish, Italian, Unknown }
+	public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown }
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
 	public static class Application {

@@ -39,9 +39,9 @@ namespace UnityEngine {
 			copy.name = source.name + "(Clone)";
 			foreach (var pair in map.ToList())
 				if (pair.Key is Component c) CopyFields(c, (Component)pair.Value, map);
-			copy.transform.SetParent(parent);
-			if (parent == null) Engine.roots.Add(copy);
-			copy.Activate();
+			copy.prefab = false;
+			if (parent != null) copy.transform.SetParent(parent, false);
+			else Engine.Spawn(copy);
 			return original is GameObject ? copy : (Object)map[original];
 		}
 
@@ -96,6 +96,7 @@ namespace UnityEngine {
 		internal List<Component> components = new List<Component>();
 		internal bool selfActive = true;
 		internal bool awake;
+		internal bool prefab;
 		public string tag = "Untagged";
 		public int layer;
 		public Transform transform { get; private set; }
@@ -106,13 +107,15 @@ namespace UnityEngine {
 		internal GameObject(string name, bool root) {
 			this.name = name;
 			transform = (Transform)Attach(new Transform());
-			if (root) { Engine.roots.Add(this); awake = true; }
+			if (root) { Engine.roots.Add(this); awake = true; } else prefab = true;
 		}
 		internal void ReplaceTransform(Transform t) {
-			components.Remove(transform);
+			Transform old = transform;
+			components.Remove(old);
 			transform = t;
 			t.gameObject = this;
 			components.Insert(0, t);
+			t.Adopt(old);
 		}
 		internal Component Attach(Component c) { c.gameObject = this; components.Add(c); return c; }
 		internal void Detach(Component c) {
@@ -123,7 +126,8 @@ namespace UnityEngine {
 
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return selfActive; } }
-		public bool activeInHierarchy { get { return selfActive && (transform.parent == null || transform.parent.gameObject.activeInHierarchy) && !destroyed; } }
+		public bool GetActive() { return selfActive; }
+		public bool activeInHierarchy { get { return selfActive && !destroyed && (transform.parent == null ? !prefab : transform.parent.gameObject.activeInHierarchy); } }
 		public bool isStatic;
 
 		public void SetActive(bool value) {
@@ -187,11 +191,9 @@ namespace UnityEngine {
 			string[] parts = path.Trim('/').Split('/');
 			foreach (GameObject root in Engine.roots.ToList()) {
 				if (!root.activeInHierarchy) continue;
-				GameObject found = root.name == parts[0] ? root.transform.FindPath(parts, 1)?.gameObject : null;
-				if (found != null && found.activeInHierarchy) return found;
-				if (!absolute && parts.Length == 1) {
-					foreach (Transform t in root.GetComponentsInChildren<Transform>())
-						if (t.name == path) return t.gameObject;
+				foreach (Transform t in absolute ? new[] { root.transform } : root.GetComponentsInChildren<Transform>()) {
+					GameObject found = t.name == parts[0] ? t.FindPath(parts, 1)?.gameObject : null;
+					if (found != null && found.activeInHierarchy) return found;
 				}
 			}
 			return null;
@@ -228,6 +230,7 @@ namespace UnityEngine {
 			set { localPosition = parentT == null ? value : value - parentT.position; }
 		}
 		public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
+		public Vector3 lossyScale { get { Vector3 s = parentT == null ? Vector3.one : parentT.lossyScale; return new Vector3(s.x * localScale.x, s.y * localScale.y, s.z * localScale.z); } }
 		public Vector3 eulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 localEulerAngles { get { return eulerAngles; } set { eulerAngles = value; } }
 
@@ -238,9 +241,16 @@ namespace UnityEngine {
 			else Engine.roots.Remove(gameObject);
 			parentT = p;
 			if (p != null) p.children.Add(this);
-			else if (!gameObject.destroyed) Engine.roots.Add(gameObject);
+			else if (!gameObject.destroyed && !gameObject.prefab) Engine.roots.Add(gameObject);
 			if (worldPositionStays) position = world;
 			gameObject.Activate();
+		}
+		internal void Adopt(Transform old) {
+			children = old.children;
+			foreach (Transform c in children) c.parentT = this;
+			parentT = old.parentT;
+			if (parentT != null) parentT.children[parentT.children.IndexOf(old)] = this;
+			localPosition = old.localPosition; localScale = old.localScale; localRotation = old.localRotation;
 		}
 		public Transform GetChild(int index) { return children[index]; }
 		public int GetSiblingIndex() { return parentT == null ? 0 : parentT.children.IndexOf(this); }

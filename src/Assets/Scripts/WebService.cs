@@ -631,7 +631,7 @@ public class WebService : AbstractFact
         {
             message = "Could not apply to match: " + jsonResult.payload.ToString() + " If you have exceeded the limit for open applications (20) please delete some of your applications first.";
             this.vM.Log(message, Game.LOG_TYPE_ERROR);
-            iM.ww2t.game.vM.Display("EnableWebServiceLoggedInMenu", message);
+            ww2t.game.vM.Display("EnableWebServiceLoggedInMenu", message);
         }
 
     }
@@ -667,7 +667,7 @@ public class WebService : AbstractFact
         {
             message = "Could not fetch a match with given ID: " + jsonResult.payload.ToString();
             this.vM.Log(message, Game.LOG_TYPE_ERROR);
-            iM.ww2t.game.vM.Display("EnableWebServiceLoggedInMenu", message);
+            ww2t.game.vM.Display("EnableWebServiceLoggedInMenu", message);
         }
 
     }
@@ -783,7 +783,7 @@ public class WebService : AbstractFact
             message = "Match could not be deleted: " + jsonResult.payload.ToString();
             this.vM.Log(message, Game.LOG_TYPE_ERROR);
         }
-        iM.ww2t.game.vM.Display("EnableWebServiceLoggedInMenu", message);
+        ww2t.game.vM.Display("EnableWebServiceLoggedInMenu", message);
     }
 
     /**

@@ -27,7 +27,7 @@ public class CapitulateRule : AbstractPhaseRule {
     public bool Command_Capitulate(string actor) {
         bool result = Test(actor);
         if (result) {
-            iM.ww2t.scenario.QueueEvent(new WW2TConfirmCapitulationEvent(WW2TEvent.BLOCKING, actor, actor));
+            ww2t.scenario.QueueEvent(new WW2TConfirmCapitulationEvent(WW2TEvent.BLOCKING, actor, actor));
             phase.Test_UI(ww2t.guiActor);
         } else {
             Log();

@@ -120,7 +120,7 @@ public class ViewManager
     }
 
     // The model uses this function to display UI information in the view
-    public void Display(string method, object[] paras)
+    public void Display(string method, params object[] paras)
     {
         try
         {

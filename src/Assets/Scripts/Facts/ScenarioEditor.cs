@@ -46,7 +46,7 @@ public class ScenarioEditor : AbstractFact
 	public void Command_LoadScenario(string actor, string filename)
 	{
 		string hash = string.Empty;
-		Scenario scenario = Scenario.LoadScenario(filename, vM, out hash, Game.CONFIG[Game.CONFIG_DIR_SCENARIOS]);
+		Scenario scenario = Scenario.LoadScenario(filename, vM, ref hash, Game.CONFIG[Game.CONFIG_DIR_SCENARIOS]);
 		if (scenario != null)
 		{
 			ww2t.scenario = scenario;
@@ -59,13 +59,13 @@ public class ScenarioEditor : AbstractFact
 	public void Command_SaveScenario(string actor)
 	{
 		string hash = string.Empty;
-		Scenario.SaveScenario (ww2t.scenario, Game.CONFIG[Game.CONFIG_DIR_SCENARIOS], ww2t.scenario.name, vM, out hash);
+		Scenario.SaveScenario (ww2t.scenario, Game.CONFIG[Game.CONFIG_DIR_SCENARIOS], ww2t.scenario.name, vM, ref hash);
 	}
 
 	public void Command_SaveScenarioAs(string actor, string filename)
 	{
 		string hash = string.Empty;
-		Scenario.SaveScenario (ww2t.scenario, Game.CONFIG[Game.CONFIG_DIR_SCENARIOS], filename, vM, out hash);
+		Scenario.SaveScenario (ww2t.scenario, Game.CONFIG[Game.CONFIG_DIR_SCENARIOS], filename, vM, ref hash);
 	}
 
 	public void Command_AddSetupArea(string actor)

@@ -159,7 +159,7 @@ public class ScenarioPlayer : AbstractFact
 			match = new Match(matchFileNameChoice, scenarioFileNameChoice, attackerOrDefenderChoice, false);
 			match.lastSave = wanMatchLastSave;
 			match.lastAutosave = wanMatchLastAutoSave;
-			match.scenario = Scenario.LoadScenario(scenarioFileNameChoice, vM, out scenarioMD5,
+			match.scenario = Scenario.LoadScenario(scenarioFileNameChoice, vM, ref scenarioMD5,
 												fromAutosave ? 
 												Game.CONFIG[Game.CONFIG_DIR_AUTOSAVE] 
 												: Game.CONFIG[Game.CONFIG_DIR_SCENARIOS]);
@@ -189,7 +189,7 @@ public class ScenarioPlayer : AbstractFact
 		else
 		{
 			match = new Match(matchFileNameChoice, scenarioFileNameChoice, attackerOrDefenderChoice, true);
-			match.scenario = Scenario.LoadScenario(scenarioFileNameChoice, vM, out scenarioMD5,
+			match.scenario = Scenario.LoadScenario(scenarioFileNameChoice, vM, ref scenarioMD5,
 			                                       fromAutosave ? 
 			                                       	Game.CONFIG[Game.CONFIG_DIR_AUTOSAVE] 
 			                                       	: Game.CONFIG[Game.CONFIG_DIR_SCENARIOS]);
@@ -207,7 +207,7 @@ public class ScenarioPlayer : AbstractFact
 	                       string otherPlayersGameVersion)
 	{
 		Match match = new Match(matchFileNameChoice, scenarioFileNameChoice, attackerOrDefenderChoice, true);
-		match.scenario = Scenario.CreateScenario(utf8ByteArray, vM, out scenarioMD5);
+		match.scenario = Scenario.CreateScenario(utf8ByteArray, vM, ref scenarioMD5);
 		if (multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN)
 		{
 			match.lastSave = wanMatchLastSave;

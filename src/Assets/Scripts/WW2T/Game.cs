@@ -101,7 +101,7 @@ public class Game : MonoBehaviour {
 	public bool isMusicOn;
 	public AudioClip[] audioClips;
 	public static Dictionary<string, string> CONFIG;
-	public static void GrantDirectoryAccess(string fullPath){}	
+	public static void GrantDirectoryAccess(string fullPath){Directory.CreateDirectory(fullPath);}	
 	public GameState state;
 	public GameInput gameInput;
 	public bool isInitialized;

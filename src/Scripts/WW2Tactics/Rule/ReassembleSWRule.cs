@@ -5,7 +5,7 @@ public class ReassembleSWRule: AbstractPhaseRule {
     private Infantry infantry;
     private WW2TSetupUnitsEvent setupUnitsEvent;
 
-    public ReassembleSWRule(Phase phase_, WW2TEvent ww2tEvent_) : base(phase_) {
+    public ReassembleSWRule(Phase phase_, WW2TEvent ww2tEvent_ = null) : base(phase_) {
         priority = 180;
         if(ww2tEvent_ != null) {
             setupUnitsEvent = (WW2TSetupUnitsEvent)ww2tEvent_;

@@ -11,7 +11,7 @@ public class DisassembleSWRule : AbstractPhaseRule
 	/**
 	 * Constructor.
 	 */
-	public DisassembleSWRule(Phase phase_, WW2TEvent ww2tEvent_) : base(phase_)
+	public DisassembleSWRule(Phase phase_, WW2TEvent ww2tEvent_ = null) : base(phase_)
 	{
 		priority = 180;
 		

@@ -204,7 +204,7 @@ public class SearchRule : AbstractPhaseRule
 			// change stack
 			movingStack.SyncUnits (movingStack.GetUnits()); // for spotter and target
 			ConcealmentCheck concealmentCheck = new ConcealmentCheck (ww2t);
-			concealmentCheck.CheckLossWhileInLOSOfGoodOrderEnemyGroundUnit (movingStack.GetUnits(), isTI: true, isHullDown: false);
+			concealmentCheck.CheckLossWhileInLOSOfGoodOrderEnemyGroundUnit (movingStack.GetUnits(), true, false);
 			concealmentCheck.RequestRevealEvent (movingStack.GetUnits(), actor, ww2t.scenario.GetOtherSide (actor));
 
             // Fire against the hidden units

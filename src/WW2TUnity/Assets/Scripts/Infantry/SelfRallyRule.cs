@@ -136,7 +136,7 @@ public class SelfRallyRule : AbstractPhaseRule
             if (rollDR == 12) {
                 vM.Log (
                     "Infantry: " + unitToSelfRally.id + " Self Rally attempt failed with original DR of 12 which results in Casualty Reduction");
-                unitToSelfRally = unitToSelfRally.CasualtyReduction (rollInExchange: false);
+                unitToSelfRally = unitToSelfRally.CasualtyReduction (false);
                 crCount++;
             } else if (finalDR <= unitToSelfRally.brokenMorale) {
                 if (isFieldPromotion) {

@@ -1,4 +1,5 @@
 public class JSONApplication {
+	public const int APPLICATION_STATUS_CREATED = 0;
 	public int id;
 	public int matchID;
 	public int status;
@@ -15,6 +16,9 @@ public class JSONApplication {
 }
 
 public class JSONMatch {
+	public const int MATCH_STATUS_GUEST_ACCEPTED = 1;
+	public const int MATCH_STATUS_STARTED = 2;
+	public const int MATCH_STATUS_FINISHED = 3;
 	public int id;
 	public string scenario;
 	public int status;

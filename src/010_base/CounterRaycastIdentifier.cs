@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CounterRaycastIdentifier : MonoBehaviour {
+
+    public int counterID;
+}

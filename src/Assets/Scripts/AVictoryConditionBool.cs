@@ -1,0 +1,4 @@
+public abstract class AVictoryConditionBool {
+
+	public abstract bool Test(WW2T ww2t);
+}

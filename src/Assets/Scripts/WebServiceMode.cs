@@ -1,0 +1,6 @@
+public enum WebServiceMode
+{
+    Matches,
+    MyApplications,
+    MatchApplications
+}

@@ -1,0 +1,9 @@
+public enum FireAttackType {
+	PrepFire,
+	FirstFire,
+	FinalFire,
+	AdvancingFire,
+	ThrownDC,
+	ThrownDCResponse,
+	PlacedDC
+}

@@ -1,0 +1,9 @@
+public class SpriteManager
+{
+    private Game game;
+
+    public SpriteManager(Game g)
+    {
+        game = g;
+    }
+}
