@@ -12,6 +12,7 @@ public class InfantryFireTable : AbstractFact {
     public InfantryFireTable () {}
 
     public override void IsInitialized () {
+        ww2t.infantryFireTable = this;
         vM.Log ("InfantryFireTable created");
     }
 

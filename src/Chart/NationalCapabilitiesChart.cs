@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Xml.Serialization;
 
 public class NationalCapabilitiesChart : AbstractFact {
 
@@ -6,7 +8,24 @@ public class NationalCapabilitiesChart : AbstractFact {
     public List<SMCCapability> smcCapabilities;
     public List<SWCapability> swCapabilities;
 
+    public static string NAME = "NationalCapabilitiesChart";
+
     public NationalCapabilitiesChart () {}
+
+    public override void IsInitialized () {
+        vM.Log ("NationalCapabilitiesChart created");
+    }
+
+    public static NationalCapabilitiesChart LoadChart (ViewManager vM) {
+        vM.Log ("Loading NationalCapabilitiesChart...");
+        string xml;
+        using (StreamReader reader = new StreamReader (Game.CONFIG[Game.CONFIG_DIR_CHARTS] + NAME)) {
+            xml = reader.ReadToEnd ();
+        }
+        NationalCapabilitiesChart chart = (NationalCapabilitiesChart)Game.DeserializeObject (xml, new XmlSerializer (typeof (NationalCapabilitiesChart)));
+        vM.Log ("NationalCapabilitiesChart loaded");
+        return chart;
+    }
 
     public MMCCapability GetMMCCapability (string nationality, string clazz, string type, string variant) {
         return mmcCapabilities.Find (c => c.nationality == nationality && c.clazz == clazz && c.type == type && c.variant == variant);

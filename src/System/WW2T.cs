@@ -49,7 +49,55 @@ public class WW2T : AbstractFact {
 
 	public override void IsInitialized() {
 		base.IsInitialized();
+		selection = new Selection(this);
+		Add(selection);
+		inspection = new Inspection();
+		Add(inspection);
+		dice = new Dice();
+		Add(dice);
 		Add(webService);
+	}
+
+	private void LoadCharts() {
+		if (terrainChart == null) {
+			terrainChart = TerrainChart.LoadChart(vM);
+			Add(terrainChart);
+			nationalCapabilitiesChart = NationalCapabilitiesChart.LoadChart(vM);
+			Add(nationalCapabilitiesChart);
+		}
+	}
+
+	public void OpenScenarioPlayer() {
+		LoadCharts();
+		ww2tmode = WW2TMode.ScenarioPlayer;
+		scenarioPlayer = new ScenarioPlayer(this);
+		Add(scenarioPlayer);
+	}
+
+	public void OpenScenarioEditor() {
+		LoadCharts();
+		ww2tmode = WW2TMode.ScenarioEditor;
+		scenarioEditor = new ScenarioEditor(this);
+		Add(scenarioEditor);
+	}
+
+	public void CloseScenarioEditor() {
+		Remove(scenarioEditor);
+		scenarioEditor = null;
+		ShowMainMenu();
+	}
+
+	public void OpenMapEditor() {
+		LoadCharts();
+		ww2tmode = WW2TMode.MapEditor;
+		mapEditor = new MapEditor();
+		Add(mapEditor);
+	}
+
+	public void ShowMainMenu() {
+		ww2tmode = WW2TMode.Undetermined;
+		guiActor = ACTOR_ATTACKER;
+		game.SetGameMode(GameMode.MainMenu);
 	}
 
 	public void Add(Fact fact) {
@@ -128,7 +176,15 @@ public class WW2T : AbstractFact {
 			game.net.netSync.SendCommand(line);
 		}
 		foreach (FactDispatcher dispatcher in dispatchers.ToArray()) {
-			if (dispatcher.GetMethodInfo().GetParameters().Length == paras.Length && !dispatcher.Call(paras)) {
+			ParameterInfo[] infos = dispatcher.GetMethodInfo().GetParameters();
+			if (infos.Length != paras.Length) {
+				continue;
+			}
+			object[] args = new object[paras.Length];
+			for (int i = 0; i < args.Length; i++) {
+				args[i] = paras[i] == null ? null : Convert.ChangeType(paras[i], infos[i].ParameterType);
+			}
+			if (!dispatcher.Call(args)) {
 				break;
 			}
 		}
@@ -195,11 +251,15 @@ public class WW2T : AbstractFact {
 	}
 
 	public void CloseScenarioPlayer() {
-		StopScenarioPlayer();
-		Remove(scenarioPlayer);
-		scenarioPlayer = new ScenarioPlayer(this);
-		ww2tmode = WW2TMode.ScenarioPlayer;
-		Add(scenarioPlayer);
+		if (ww2tmode == WW2TMode.Scenario) {
+			StopScenarioPlayer();
+			Remove(scenarioPlayer);
+			OpenScenarioPlayer();
+		} else {
+			Remove(scenarioPlayer);
+			scenarioPlayer = null;
+			ShowMainMenu();
+		}
 	}
 
 	public void StopScenarioPlayer() {

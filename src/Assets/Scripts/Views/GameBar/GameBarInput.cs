@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 public class GameBarInput : MonoBehaviour, InputInterface {
@@ -47,6 +46,19 @@ public class GameBarInput : MonoBehaviour, InputInterface {
     this.iM.ww2t.Do(iM.ww2t.guiActor, "AskCan" + action, new object[] { item }, false, Net.DONT_SEND_OVER_NETWORK, false);
   }
 
+  void PlayLANClient(string syncWithMaster) {
+    this.iM.ww2t.Do(WW2T.ACTOR_ENGINE, "PlayLANClientOrMaster", new object[] { string.Empty, ScenarioPlayer.MULTIPLAYER_ROLE_CLIENT, string.Empty, "false", syncWithMaster }, false, Net.DONT_SEND_OVER_NETWORK, true);
+  }
+
+  void ShowFileExplorer(string menu, string directory) {
+    this.iM.ww2t.game.vM.ShowFileExplorer();
+    this.iM.ww2t.game.vM.Display(menu, Game.CONFIG[directory]);
+  }
+
+  void ListMatches(string listType) {
+    this.iM.ww2t.Do(WW2T.ACTOR_ENGINE, "WSListMatches", new object[] { listType, WebService.LIST_SHOW_FINISHED, string.Empty, string.Empty, 0 }, false, Net.DONT_SEND_OVER_NETWORK, true);
+  }
+
   public void OnPointerExit(string item) {
     this.iM.ww2t.game.vM.Display("HideTooltip");
   }
@@ -89,8 +101,64 @@ public class GameBarInput : MonoBehaviour, InputInterface {
       case GameBarView.BUTTON_RECONNECT:
         this.iM.ww2t.Do(iM.ww2t.guiActor, "Reconnect", default(object[]), false, Net.DONT_SEND_OVER_NETWORK, true);
         break;
-      default:
-        throw new NotImplementedException("issue 4");
+      case GameBarView.BUTTON_EXIT_GAME:
+        Application.Quit();
+        break;
+      case GameBarView.BUTTON_PLAY_GAME:
+        this.iM.ww2t.OpenScenarioPlayer();
+        break;
+      case GameBarView.BUTTON_EDIT_SCENARIO:
+        this.iM.ww2t.OpenScenarioEditor();
+        break;
+      case GameBarView.BUTTON_EXIT_SCENARIO_EDITOR:
+        this.iM.ww2t.CloseScenarioEditor();
+        break;
+      case GameBarView.BUTTON_EDIT_MAP:
+        this.iM.ww2t.OpenMapEditor();
+        break;
+      case GameBarView.BUTTON_ABOUT:
+        ViewManager vM = this.iM.ww2t.game.vM;
+        vM.ShowDialog(GameBarView.BUTTON_ABOUT, "WW2T " + Game.VERSION, new string[] { "Ok" }, new ViewManager.DialogCallbackDelegate[] { vM.CancelDialog });
+        break;
+      case GameBarView.BUTTON_PLAY_LAN_CLIENT:
+        PlayLANClient("false");
+        break;
+      case GameBarView.BUTTON_PLAY_LAN_CLIENT_SYNC_WITH_MASTER:
+        PlayLANClient("true");
+        break;
+      case GameBarView.BUTTON_READ_LOG:
+        ShowFileExplorer("EnableLogLoadMenu", Game.CONFIG_DIR_LOG);
+        break;
+      case GameBarView.BUTTON_WRITE_LOG:
+        ShowFileExplorer("EnableLogWriteMenu", Game.CONFIG_DIR_LOG);
+        break;
+      case GameBarView.BUTTON_SAVE_MATCH_AS:
+        ShowFileExplorer("EnableSaveMatchAsMenu", Game.CONFIG_DIR_MATCHES);
+        break;
+      case GameBarView.BUTTON_REGISTER_NEW_USER:
+        this.iM.ww2t.game.vM.Display("EnableWebServiceRegisterMenu", string.Empty);
+        break;
+      case GameBarView.BUTTON_REMIND_PASSWORD:
+        this.iM.ww2t.game.vM.Display("EnableWebServiceRemindPasswordMenu", string.Empty);
+        break;
+      case GameBarView.BUTTON_RESEND_VERIFICATION:
+        this.iM.ww2t.game.vM.Display("EnableWebServiceResendVerificationMenu", string.Empty);
+        break;
+      case GameBarView.BUTTON_CHANGE_PASSWORD:
+        this.iM.ww2t.game.vM.Display("EnableWebServiceChangePasswordMenu", string.Empty);
+        break;
+      case GameBarView.BUTTON_CREATE_MATCH:
+        this.iM.ww2t.game.vM.Display("EnableWebServiceCreateMatchMenu", string.Empty);
+        break;
+      case GameBarView.BUTTON_LIST_MY_MATCHES:
+        ListMatches(WebService.LIST_TYPE_MY);
+        break;
+      case GameBarView.BUTTON_LIST_NEW_MATCHES:
+        ListMatches(WebService.LIST_TYPE_NEW);
+        break;
+      case GameBarView.BUTTON_LIST_MY_APPLICATIONS:
+        this.iM.ww2t.Do(WW2T.ACTOR_ENGINE, "WSListApplications", new object[] { WebService.LIST_TYPE_OPEN_AND_ACCEPTED, 0 }, false, Net.DONT_SEND_OVER_NETWORK, true);
+        break;
     }
 
     this.iM.ww2t.game.vM.Display("HideTooltip");
