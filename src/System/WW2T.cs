@@ -13,11 +13,11 @@ public class WW2T : AbstractFact {
 	public static int DONT_INCREASE_COMMAND_INDEX = -2;
 	public static int SELECT_COMMAND_INDEX = -3;
 	public static int SEND_MESSAGE_COMMAND_INDEX = -4;
+	public static string LOG_RANDOM_SEED = "# Random seed is ";
 
 	public Game game;
 	public WW2TMode ww2tmode = WW2TMode.Undetermined;
 	public string guiActor = ACTOR_ATTACKER;
-	public int commandIndex;
 
 	public Scenario scenario;
 	public ScenarioPlayer scenarioPlayer;
@@ -146,9 +146,9 @@ public class WW2T : AbstractFact {
 	}
 
 	public void Do(int index, string actor, string action, object[] parameters, bool isLogged, bool sendOverNetwork, bool isShownInLog) {
-		if (index == INCREASE_COMMAND_INDEX) {
-			commandIndex++;
-			index = commandIndex;
+		if (index == INCREASE_COMMAND_INDEX && scenario != null) {
+			scenario.commandIndex++;
+			index = scenario.commandIndex;
 		}
 		object[] paras = new object[(parameters == null ? 0 : parameters.Length) + 1];
 		paras[0] = actor;
@@ -200,7 +200,7 @@ public class WW2T : AbstractFact {
 	public void ParseNetworkCommandString(string commandLine) {
 		Command c = new Command(commandLine.Split(ConsoleInputNew.DELIMITERS, StringSplitOptions.RemoveEmptyEntries));
 		if (!c.hasParsingError) {
-			Do(DONT_INCREASE_COMMAND_INDEX, c.actor, c.action, c.methodParametersOnly, c.isLogged, Net.DONT_SEND_OVER_NETWORK, c.isShownInLog);
+			Do(c.index < 0 ? c.index : INCREASE_COMMAND_INDEX, c.actor, c.action, c.methodParametersOnly, c.isLogged, Net.DONT_SEND_OVER_NETWORK, c.isShownInLog);
 		}
 	}
 
@@ -223,7 +223,7 @@ public class WW2T : AbstractFact {
 		logWriter = new StreamWriter(Path.Combine(Game.CONFIG[Game.CONFIG_DIR_LOG], logFileName));
 		logWriter.AutoFlush = true;
 		isLogWrittenToDisk = true;
-		LogToDisk("# Random seed is " + UnityEngine.Random.seed);
+		LogToDisk(LOG_RANDOM_SEED + UnityEngine.Random.seed);
 		vM.Log("Writing log file " + logFileName);
 	}
 
@@ -247,7 +247,28 @@ public class WW2T : AbstractFact {
 	}
 
 	public void ReadLogFileTimed(string actor, string logFileName, string deltaTime) {
-		throw new NotImplementedException("issue 12");
+		game.StartCoroutine(ReadLogFile(File.ReadAllLines(Path.Combine(Game.CONFIG[Game.CONFIG_DIR_LOG], logFileName)), float.Parse(deltaTime, System.Globalization.CultureInfo.InvariantCulture)));
+	}
+
+	private System.Collections.IEnumerator ReadLogFile(string[] lines, float deltaTime) {
+		isLogReadFromDisk = true;
+		if (game.net.isConnectedToOtherPlayer) {
+			game.net.netSync.SendStartReadingFromLog();
+		}
+		foreach (string line in lines) {
+			if (line.StartsWith(LOG_RANDOM_SEED)) {
+				UnityEngine.Random.seed = int.Parse(line.Substring(LOG_RANDOM_SEED.Length));
+			} else if (line.Trim() != string.Empty && !line.StartsWith(Game.CONFIG_COMMENT)) {
+				Command c = new Command(line.Split(ConsoleInputNew.DELIMITERS));
+				Do(c.index < 0 ? c.index : INCREASE_COMMAND_INDEX, c.actor, c.action, c.methodParametersOnly, c.isLogged, c.doSendOverNetwork, c.isShownInLog);
+				yield return new WaitForSeconds(deltaTime);
+			}
+		}
+		isLogReadFromDisk = false;
+		if (game.net.isConnectedToOtherPlayer) {
+			game.net.netSync.SendStopReadingFromLog();
+		}
+		vM.Log("Log file read");
 	}
 
 	public void CloseScenarioPlayer() {

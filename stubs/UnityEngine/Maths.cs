@@ -128,11 +128,11 @@ namespace UnityEngine {
 	}
 
 	public static class Random {
-		static System.Random generator = new System.Random(0);
-		static int currentSeed;
-		public static int seed { get { return currentSeed; } set { currentSeed = value; generator = new System.Random(value); } }
-		public static int Range(int min, int max) { return max <= min ? min : generator.Next(min, max); }
-		public static float Range(float min, float max) { return min + (float)generator.NextDouble() * (max - min); }
-		public static float value { get { return (float)generator.NextDouble(); } }
+		static uint state;
+		public static int seed { get { return (int)state; } set { state = (uint)value; } }
+		static uint Next() { state = state * 1103515245u + 12345u; return state >> 8; }
+		public static int Range(int min, int max) { return max <= min ? min : min + (int)(Next() % (uint)(max - min)); }
+		public static float Range(float min, float max) { return min + value * (max - min); }
+		public static float value { get { return Next() / 16777216f; } }
 	}
 }
