@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -10,6 +11,7 @@ public class UDPBroadcast
 
 	UdpClient sender;
 	UdpClient receiver;
+	IPEndPoint iep;
 	
 	public UDPBroadcast(Net net_)
 	{
@@ -19,9 +21,8 @@ public class UDPBroadcast
 
 	public void StartBroadcastingIP()
 	{
-		sender = new UdpClient(Net.BROADCAST_PORT, AddressFamily.InterNetwork);
-		IPEndPoint iep = new IPEndPoint(IPAddress.Broadcast, Net.BROADCAST_PORT);
-		sender.Connect(iep);
+		sender = new UdpClient(AddressFamily.InterNetwork);
+		iep = new IPEndPoint(IPAddress.Parse(File.ReadAllText(Path.Combine(Application.dataPath, "broadcast_address.txt")).Trim()), Net.BROADCAST_PORT);
 	}
 
 	public void BroadcastIP()
@@ -30,7 +31,7 @@ public class UDPBroadcast
 		if(ip != string.Empty)
 		{
 			Byte[] sendBytes = Encoding.ASCII.GetBytes(ip);
-			sender.Send(sendBytes, ip.Length);
+			sender.Send(sendBytes, ip.Length, iep);
 		}
 	}
 

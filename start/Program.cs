@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -17,14 +18,28 @@ public static class Program {
 
 	public static int Main(string[] args) {
 		Start(args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "ww2t-data"));
+		if (args.Length > 1 && args[1] == "relay") {
+			new PhotonRelay(PhotonNetwork.PhotonServerSettings.ServerAddress, PhotonNetwork.PhotonServerSettings.ServerPort);
+		}
 		string line;
-		while (!UnityEngine.Application.isQuitting && (line = Console.ReadLine()) != null) {
+		while (!UnityEngine.Application.isQuitting && (line = NextLine()) != null) {
 			Do(line);
 		}
 		return 0;
 	}
 
+	static string NextLine() {
+		Task<string> reading = Task.Run(Console.ReadLine);
+		while (!reading.Wait(500)) {
+			Frames();
+		}
+		return reading.Result;
+	}
+
 	public static void Start(string dataPath) {
+		if (Environment.GetEnvironmentVariable("WW2T_WEBSERVICE_URL") == null) {
+			Environment.SetEnvironmentVariable("WW2T_WEBSERVICE_URL", MatchServer.Start());
+		}
 		if (!File.Exists(Path.Combine(dataPath, "ww2t_config.txt"))) {
 			CopyFolder(Path.Combine(AppContext.BaseDirectory, "data"), dataPath);
 		}
@@ -159,6 +174,10 @@ public static class Program {
 	}
 
 	static void Set(GameObject go, string name, string value) {
+		if (name == "layer") {
+			go.layer = int.Parse(value);
+			return;
+		}
 		foreach (Component c in go.GetComponents<Component>()) {
 			FieldInfo f = c.GetType().GetField(name);
 			if (f == null) {
@@ -170,6 +189,9 @@ public static class Program {
 				f.SetValue(c, value.Split(',').Select(v => prefabs[v.Replace('_', ' ')]).ToArray());
 			} else if (typeof(Component).IsAssignableFrom(f.FieldType)) {
 				f.SetValue(c, go.transform.Find(value.Replace('_', ' ')).GetComponent(f.FieldType));
+			} else if (f.FieldType == typeof(Vector2)) {
+				string[] xy = value.Split(',');
+				f.SetValue(c, new Vector2(float.Parse(xy[0]), float.Parse(xy[1])));
 			} else if (f.FieldType.IsEnum) {
 				f.SetValue(c, Enum.Parse(f.FieldType, value));
 			} else if (f.FieldType.IsArray) {

@@ -26,6 +26,7 @@ public class Map : AbstractFact {
     public Dictionary<int, Location> locationByID;
 
     private Dictionary<HexCubeCoord, Hex> hexesByCubeCoord;
+    private List<GameObject> terrainColliders;
 
     public Map() {
     }
@@ -38,11 +39,13 @@ public class Map : AbstractFact {
         }
         locationByID = new Dictionary<int, Location>();
         hexesByCubeCoord = new Dictionary<HexCubeCoord, Hex>();
+        terrainColliders = new List<GameObject>();
         foreach (Hex h in hexagons) {
             ww2t.Add(h);
             hexesByCubeCoord.Add(h.cubeCoord, h);
             foreach (Location l in h.locations) {
                 RegisterLocation(h, l);
+                AddTerrainCollider(h, l);
             }
         }
         vM.Log("Map created");
@@ -52,7 +55,28 @@ public class Map : AbstractFact {
         foreach (Hex h in hexagons) {
             ww2t.Remove(h);
         }
+        foreach (GameObject terrainCollider in terrainColliders) {
+            GameObject.Destroy(terrainCollider);
+        }
         vM.Log("Map unloaded");
+    }
+
+    private void AddTerrainCollider(Hex h, Location l) {
+        GameObject[] prefabs = ww2t.game.terrainColliderSpriteTerrainPrefabs;
+        if (l.terrain.Is(typeof(WoodBuilding))) {
+            prefabs = ww2t.game.terrainColliderSpriteBuildingWoodPrefabs;
+        } else if (l.terrain.Is(typeof(Building))) {
+            prefabs = ww2t.game.terrainColliderSpriteBuildingStonePrefabs;
+        } else if (l.terrain.Is(typeof(Grain))) {
+            prefabs = ww2t.game.terrainColliderSpriteGrainPrefabs;
+        } else if (l.terrain.Is(typeof(Wood))) {
+            prefabs = ww2t.game.terrainColliderSpriteWoodPrefabs;
+        }
+        GameObject terrainCollider = (GameObject)GameObject.Instantiate(prefabs[0], h.worldPos, Quaternion.identity);
+        TerrainLinecastIdentifier identifier = terrainCollider.GetComponent<TerrainLinecastIdentifier>();
+        identifier.type = TerrainLinecastIdentifierType.Location;
+        identifier.location = l;
+        terrainColliders.Add(terrainCollider);
     }
 
     public static Map LoadMap(string filename, ViewManager vM) {
@@ -93,7 +117,9 @@ public class Map : AbstractFact {
     }
 
     public Location GetLocationByID(int locationID) {
-        return locationByID[locationID];
+        Location l = null;
+        locationByID.TryGetValue(locationID, out l);
+        return l;
     }
 
     public int GetNextLocationID() {

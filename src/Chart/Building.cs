@@ -56,9 +56,24 @@ public class StoneBuilding : Building {
     }
 }
 
+public class WoodBuilding : Building {
+
+    public WoodBuilding() {
+        id = ID_WOOD_BUILDING;
+    }
+}
+
 public class FactoryBuilding : Building {
 
     public FactoryBuilding() {
         id = ID_FACTORY_BUILDING;
+    }
+
+    public override bool IsHindrance(WW2T ww2t_, bool doFactoryBuildingRulesApply, bool doFireLaneHindranceRulesApply) {
+        return !doFireLaneHindranceRulesApply && (doFactoryBuildingRulesApply || ww2t_.terrainChart.IsHindrance(this));
+    }
+
+    public override bool IsObstacle(WW2T ww2t_, bool isFactoryBuilding, bool isSameTerrainLevel) {
+        return !(isFactoryBuilding && isSameTerrainLevel) && base.IsObstacle(ww2t_, isFactoryBuilding, isSameTerrainLevel);
     }
 }

@@ -20,12 +20,32 @@ public class InfantryFireTable : AbstractFact {
         vM.Log ("InfantryFireTable unloaded");
     }
 
+    private int GetColumnIndex (float fp, int shiftColumn) {
+        int index = columns.FindLastIndex (c => c.fp <= fp);
+        return index < 0 ? index : Math.Min (index + shiftColumn, columns.Count - 1);
+    }
+
     public float GetFirepower (float fp, int shiftColumn) {
-        throw new NotImplementedException ("issue 8");
+        int index = GetColumnIndex (fp, shiftColumn);
+        return index < 0 ? 0 : columns[index].fp;
     }
 
     public InfantryFireTableResult GetResult (float fp, float originalDR, float drm, int shiftColumn) {
-        throw new NotImplementedException ("issue 8");
+        InfantryFireTableResult result = new InfantryFireTableResult ();
+        result.result = InfantryFireTableResult.NONE;
+        result.drm = drm;
+        int index = GetColumnIndex (fp, shiftColumn);
+        if (index < 0) {
+            return result;
+        }
+        List<InfantryFireTableEntry> entries = columns[index].entries;
+        float finalDR = Math.Max (entries[0].finalDR, Math.Min (entries[entries.Count - 1].finalDR, originalDR + drm));
+        InfantryFireTableEntry entry = entries.Find (e => e.finalDR == finalDR);
+        result.result = entry.result;
+        result.number = entry.number;
+        result.fpIFT = columns[index].fp;
+        result.inflictsDMOnAlreadyBrokenUnits = entry.inflictsDMOnAlreadyBrokenUnits;
+        return result;
     }
 
     public static InfantryFireTable LoadChart (ViewManager vM) {

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
@@ -9,6 +8,7 @@ using System.Xml.Serialization;
 [XmlInclude(typeof(Grain))]
 [XmlInclude(typeof(Orchard))]
 [XmlInclude(typeof(StoneBuilding))]
+[XmlInclude(typeof(WoodBuilding))]
 [XmlInclude(typeof(FactoryBuilding))]
 public abstract class Terrain2D : AbstractFact {
 
@@ -20,6 +20,7 @@ public abstract class Terrain2D : AbstractFact {
     public static int ID_ORCHARD = 5;
     public static int ID_STONE_BUILDING = 6;
     public static int ID_FACTORY_BUILDING = 7;
+    public static int ID_WOOD_BUILDING = 8;
 
     public int id;
     public int terrainID;
@@ -28,11 +29,11 @@ public abstract class Terrain2D : AbstractFact {
     }
 
     public virtual bool IsHindrance(WW2T ww2t_, bool doFactoryBuildingRulesApply, bool doFireLaneHindranceRulesApply) {
-        throw new NotImplementedException("issue 6");
+        return !doFireLaneHindranceRulesApply && ww2t_.terrainChart.IsHindrance(this);
     }
 
     public virtual bool IsObstacle(WW2T ww2t_, bool isFactoryBuilding, bool isSameTerrainLevel) {
-        throw new NotImplementedException("issue 6");
+        return !ww2t_.terrainChart.IsHindrance(this) && ww2t_.terrainChart.GetObstacleHeight(this) > 0;
     }
 }
 

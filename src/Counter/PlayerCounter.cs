@@ -30,16 +30,16 @@ public class PlayerCounter : Counter {
     public PlayerCounter () : base () {}
 
     public override void IsInitialized () {
+        if (reportedEvents == null) {
+            reportedEvents = new List<string> ();
+        }
+        lastReportedEventID = reportedEvents.Count;
         base.IsInitialized();
         
 
         if (!Is (typeof (Sniper))) {
             setupCondition.setupArea = (SetupArea)ww2t.GetCounterByID (setupCondition.setupAreaID);
         }
-        if (reportedEvents == null) {
-            reportedEvents = new List<string> ();
-        }
-        lastReportedEventID = reportedEvents.Count;
     }
 
     public void Select (string actor) {

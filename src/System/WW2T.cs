@@ -284,6 +284,9 @@ public class WW2T : AbstractFact {
 	}
 
 	public void StopScenarioPlayer() {
-		throw new NotImplementedException("issue 9");
+		scenarioPlayer.StopGamePlay();
+		inspection.Clear();
+		selection.Clear();
+		ww2tmode = WW2TMode.ScenarioPlayer;
 	}
 }

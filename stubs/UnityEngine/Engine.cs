@@ -13,12 +13,13 @@ namespace UnityEngine {
 		internal static HashSet<GameObject> kept = new HashSet<GameObject>();
 		internal static List<Coroutine> coroutines = new List<Coroutine>();
 		internal static List<Invocation> invokes = new List<Invocation>();
+		internal static List<GameObject> prefabs = new List<GameObject>();
 		static HashSet<Component> started = new HashSet<Component>();
 		public static Action<int> sceneLoader;
 		public static float deltaTime = 0.1f;
 
 		public static IEnumerable<GameObject> Roots { get { return roots.ToList(); } }
-		public static GameObject NewPrefab(string name) { return new GameObject(name, false); }
+		public static GameObject NewPrefab(string name) { GameObject go = new GameObject(name, false); prefabs.Add(go); return go; }
 		public static void Spawn(GameObject go) { go.prefab = false; roots.Add(go); go.Activate(); }
 
 		public static object Call(object target, string method, params object[] args) {
@@ -36,6 +37,8 @@ namespace UnityEngine {
 		public static void Frame() {
 			Time.time += deltaTime;
 			Time.frameCount++;
+			Network.Deliver();
+			PhotonNetwork.DispatchIncomingCommands();
 			foreach (GameObject root in roots.ToList())
 				foreach (MonoBehaviour m in root.GetComponentsInChildren<MonoBehaviour>())
 					if (!m.destroyed && m.enabled && m.gameObject.activeInHierarchy && started.Add(m)) Call(m, "Start");
@@ -65,7 +68,7 @@ namespace UnityEngine {
 
 		public static void Reset() {
 			foreach (GameObject root in roots.ToList()) Object.Destroy(root);
-			kept.Clear(); coroutines.Clear(); invokes.Clear(); started.Clear();
+			kept.Clear(); coroutines.Clear(); invokes.Clear(); started.Clear(); prefabs.Clear();
 			Time.time = 0; Time.frameCount = 0;
 			Application.loadedLevel = 0;
 			Input.Reset();

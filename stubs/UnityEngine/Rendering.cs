@@ -1,4 +1,4 @@
-// Stand-in for Unity's cameras, screen, canvas, rect transforms, renderers, sprites, materials, assets, audio and 2D physics: plain holders with simple orthographic maths.
+// Stand-in for Unity's cameras, screen, canvas, rect transforms, renderers, sprites, materials, assets and audio: plain holders with simple orthographic maths.
 using System;
 using System.Linq;
 
@@ -148,30 +148,5 @@ namespace UnityEngine {
 		public void Stop() { isPlaying = false; }
 		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
-	}
-
-	public class Collider2D : Behaviour {
-		public bool isTrigger;
-		public Vector2 offset;
-	}
-
-	public class BoxCollider2D : Collider2D { public Vector2 size = Vector2.one; }
-
-	public struct RaycastHit2D {
-		public Collider2D collider;
-		public Vector2 point, normal;
-		public float distance, fraction;
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
-		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
-	}
-
-	public static class Physics2D {
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) { return default(RaycastHit2D); }
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) { return default(RaycastHit2D); }
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) { return default(RaycastHit2D); }
-		public static RaycastHit2D Linecast(Vector2 start, Vector2 end) { return default(RaycastHit2D); }
-		public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask) { return default(RaycastHit2D); }
-		public static RaycastHit2D[] LinecastAll(Vector2 start, Vector2 end) { return new RaycastHit2D[0]; }
-		public static RaycastHit2D[] LinecastAll(Vector2 start, Vector2 end, int layerMask) { return new RaycastHit2D[0]; }
 	}
 }

@@ -229,6 +229,7 @@ public class Scenario : AbstractFact {
 		if (ww2t.map != null) {
 			ww2t.Remove (ww2t.map);
 		}
+		vM.DestroyMapView ();
 	}
 
 	public void PassToOtherPlayer (string actor) {
@@ -606,6 +607,7 @@ public class Scenario : AbstractFact {
 	public void SetMap (string filename) {
 		mapName = filename;
 		ww2t.map = Map.LoadMap (filename, vM);
+		vM.CreateMapView ();
 		ww2t.Add (ww2t.map);
 	}
 

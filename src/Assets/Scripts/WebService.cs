@@ -91,7 +91,7 @@ public class WebService : AbstractFact
     public static string LIST_HIDE_FINISHED = "false";
 
     // base URL of the server
-    private static string URL = "https://game-server.example/ww2t/";
+    private static string URL = System.Environment.GetEnvironmentVariable("WW2T_WEBSERVICE_URL");
 
     // session cookie name string constant
     private static string WEBPY_SESSION_ID = "webpy_session_id=";
@@ -959,7 +959,7 @@ public class WebService : AbstractFact
         // check whether request succeeded
         if (jsonResult.result == PAYLOAD_OK)
         {
-            this.isAuthenticated = true;
+            this.isAuthenticated = false;
             string message = "An email with a new password has been sent to your email address. Please use this password to login with your user. You can change the password once logged in.";
             this.vM.Log(message);
             this.vM.Display("EnableWebServiceLoginMenu", message);

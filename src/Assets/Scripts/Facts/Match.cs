@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Xml.Serialization;
 
 public class Match : AbstractFact
@@ -34,18 +35,65 @@ public class Match : AbstractFact
 		isClient = isClient_;
 	}
 
+	public override void IsInitialized()
+	{
+		base.IsInitialized();
+		ww2t.scenario = scenario;
+		ww2t.Add(scenario);
+	}
+
+	public override void Remove()
+	{
+		ww2t.Remove(scenario);
+		ww2t.scenario = null;
+	}
+
 	public static Match Load(ViewManager vM, string filename, out string scenarioMD5, bool fromAutosave)
 	{
-		throw new NotImplementedException("issue 9");
+		Match match = new Match();
+		scenarioMD5 = string.Empty;
+		string path = Game.CONFIG[fromAutosave ? Game.CONFIG_DIR_AUTOSAVE : Game.CONFIG_DIR_MATCHES];
+		try
+		{
+			vM.Log("Loading match...");
+			string xml;
+			using (StreamReader sr = new StreamReader(Path.Combine(path, filename)))
+			{
+				xml = sr.ReadToEnd();
+			}
+			match = (Match)Game.DeserializeObject(xml, new XmlSerializer(typeof(Match)));
+			if (match.scenario == null)
+			{
+				match.scenario = Scenario.LoadScenario(match.scenarioName, vM, ref scenarioMD5, Game.CONFIG[Game.CONFIG_DIR_SCENARIOS]);
+			}
+			else
+			{
+				scenarioMD5 = Game.GetMD5(Scenario.GetByArray(match.scenario));
+			}
+			vM.Log("Match " + match.name + " loaded");
+		}
+		catch (Exception e)
+		{
+			Game.DefNull(e);
+			vM.Log("Could not find/load match " + filename + " " + path, Game.LOG_TYPE_ERROR);
+		}
+		return match;
 	}
 
 	public static void Save(Match match, ViewManager vM, out string scenarioMD5, bool autosave)
 	{
-		throw new NotImplementedException("issue 9");
+		scenarioMD5 = match.scenario == null ? string.Empty : Game.GetMD5(Scenario.GetByArray(match.scenario));
+		string path = Game.CONFIG[autosave ? Game.CONFIG_DIR_AUTOSAVE : Game.CONFIG_DIR_MATCHES];
+		using (StreamWriter sw = new StreamWriter(Path.Combine(path, match.name), false))
+		{
+			sw.Write(Game.SerializeObject(match, new XmlSerializer(typeof(Match))));
+		}
+		vM.Log("Match " + match.name + " saved");
 	}
 
 	public static void SaveAs(Match match, string name, ViewManager vM, out string scenarioMD5)
 	{
-		throw new NotImplementedException("issue 9");
+		match.name = name;
+		Save(match, vM, out scenarioMD5, false);
 	}
 }

@@ -161,7 +161,11 @@ public class ScenarioEditor : AbstractFact
 		{
 			MMCCapability capability = ww2t.nationalCapabilitiesChart.GetMMCCapability(nationality_, clazz_, type, variant_);
 			Infantry infantry = null;
-			if (type == typeof (Squad).ToString())
+			if (capability == null)
+			{
+				vM.Log("Capability not found", Game.LOG_TYPE_ERROR);
+			}
+			else if (type == typeof (Squad).ToString())
 			{
 				infantry = new Squad (nationality_, owner_, capability, locationID);
 			}
@@ -220,7 +224,11 @@ public class ScenarioEditor : AbstractFact
 				ww2t.nationalCapabilitiesChart.GetSMCCapability(nationality_, type,
 		                                                morale_, leadershipDRM_);
 			SMC smc = null;
-			if (type == typeof (Leader).ToString())
+			if (capability == null)
+			{
+				vM.Log("Capability not found", Game.LOG_TYPE_ERROR);
+			}
+			else if (type == typeof (Leader).ToString())
 			{
 				smc = new Leader (nationality_, owner_, capability, locationID);
 			}
@@ -261,7 +269,11 @@ public class ScenarioEditor : AbstractFact
 		{
 			SWCapability capability = ww2t.nationalCapabilitiesChart.GetSWCapability(nationality_, type, variant_);
 			SupportWeapon supportWeapon = null;
-			if (type == typeof (LightMachineGun).ToString())
+			if (capability == null)
+			{
+				vM.Log("Capability not found", Game.LOG_TYPE_ERROR);
+			}
+			else if (type == typeof (LightMachineGun).ToString())
 			{
 				supportWeapon = new LightMachineGun (nationality_, owner_, capability, locationID);
 			}

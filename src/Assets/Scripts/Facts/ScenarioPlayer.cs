@@ -416,6 +416,17 @@ public class ScenarioPlayer : AbstractFact
 		Test ();
 	}
 
+	public void StopGamePlay()
+	{
+		foreach(Phase phase in phases)
+		{
+			ww2t.Remove(phase);
+		}
+		phases.Clear();
+		ww2t.Remove(ww2t.match);
+		ww2t.match = null;
+	}
+
 	public Phase GetCurrentPhase()
 	{
 		Phase phase = null;

@@ -21,6 +21,8 @@ public class CreateMatchInput : MonoBehaviour, InputInterface {
 		this.inputFieldCreateMatchScenario = GameObject.Find("Create Match Offline Scenario").GetComponent<InputField>();
 		this.buttonCreateMatchRoleAttacker = GameObject.Find("Create Match Offline Role Attacker").GetComponent<Button>();
 		this.buttonCreateMatchRoleDefender = GameObject.Find("Create Match Offline Role Defender").GetComponent<Button>();
+		this.buttonCreateMatchRoleAttacker.onClick.AddListener(() => this.CreateMatchSelectAttacker());
+		this.buttonCreateMatchRoleDefender.onClick.AddListener(() => this.CreateMatchSelectDefender());
 	}
 	public void SetCreateMatchView(CreateMatchView createMatchView_){
 		this.createMatchView = createMatchView_;

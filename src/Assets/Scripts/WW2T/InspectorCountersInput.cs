@@ -9,6 +9,9 @@ public class InspectorCountersInput : MonoBehaviour, InputInterface {
 	public void SetInspectorView(InspectorCountersView iV){
 		this.inspectorView = iV;
 	}
+	public void Clicked(string item){
+		this.iM.ww2t.Do(WW2T.SELECT_COMMAND_INDEX, this.iM.ww2t.guiActor, Input.GetKey(KeyCode.LeftShift) ? "SelectPlayerCountersAdd" : "SelectPlayerCountersNew", new object[] {item}, true, true, false);
+	}
 	public void OnPointerEnter(string item){}
 	public void OnPointerExit(string item){}
 }
