@@ -36,13 +36,40 @@ public class LanTests {
 			Assert.True(Count(text) >= times, "No \"" + text + "\" in:\n" + Output);
 		}
 
-		int Count(string text) {
+		public int Count(string text) {
 			return Output.Split(text).Length - 1;
 		}
 
 		public void Dispose() {
 			process.Kill();
 			process.WaitForExit();
+		}
+	}
+
+	[Fact]
+	public void HostAndClientsPlayOneMatchAndEachWaitsAgainWhenTheOtherStops() {
+		using (Side host = new Side("click Play Match", "CreateMatch False False True m1 demo_scenario scenarioAttacker", "click Cancel Load Match", "click LAN (Host)", "click m1", "click Load")) {
+			using (Side client = new Side("click Play Match", "click LAN (Client)")) {
+				host.Shows("Both players ready to play");
+				client.Shows("Both players ready to play");
+				client.Do("SelectCounter True True True 2");
+				client.Do("SelectLocation True True True 30");
+				client.Do("SetupUnit True True True");
+				host.Shows("scenarioDefender SetupUnit True False True");
+				host.Do("SendMessage hello client");
+				client.Shows("Other Player said: hello client");
+			}
+			int waiting = host.Count("Waiting for other player to join");
+			host.Shows("Client with IP 127.0.0.1 disconnected");
+			host.Shows("Waiting for other player to join", waiting + 1);
+			using (Side client = new Side("click Play Match", "click LAN (Client sync w/Master)")) {
+				client.Shows("Syncing Scenario from other player");
+				client.Shows("Both players ready to play");
+				host.Shows("Both players ready to play", 2);
+				host.Dispose();
+				client.Shows("Client with IP 127.0.0.1 disconnected");
+				client.Shows("Waiting for master to start game", 2);
+			}
 		}
 	}
 

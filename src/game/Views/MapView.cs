@@ -171,7 +171,7 @@ public class MapView : AbstractView
         if (counter.Is(typeof(PlayerCounter)))
         {
             PlayerCounter playerCounter = (PlayerCounter)counter;
-            bool isDefender = vM.game.ww2t.scenario != null && vM.game.ww2t.guiActor == vM.game.ww2t.scenario.defender;
+            bool isDefender = vM.game.ww2t.guiActor == vM.game.ww2t.scenario.defender;
             counterObject.transform.Find("Selected").gameObject.SetActive(isDefender ? playerCounter.isSelectedByDefender : playerCounter.isSelectedByAttacker);
             counterObject.transform.Find("Report").gameObject.SetActive(playerCounter.HasUnreportedEvents());
             if (isWatchingOpponent && playerCounter.owner != vM.game.ww2t.guiActor && IsShown(counter))

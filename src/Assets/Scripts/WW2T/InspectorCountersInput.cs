@@ -10,7 +10,7 @@ public class InspectorCountersInput : MonoBehaviour, InputInterface {
 		this.inspectorView = iV;
 	}
 	public void Clicked(string item){
-		this.iM.ww2t.Do(WW2T.SELECT_COMMAND_INDEX, this.iM.ww2t.guiActor, Input.GetKey(KeyCode.LeftShift) ? "SelectPlayerCountersAdd" : "SelectPlayerCountersNew", new object[] {item}, true, true, false);
+		this.iM.ww2t.Do(WW2T.SELECT_COMMAND_INDEX, this.iM.ww2t.guiActor, "SelectCounter", new object[] {item}, true, true, false);
 	}
 	public void OnPointerEnter(string item){}
 	public void OnPointerExit(string item){}

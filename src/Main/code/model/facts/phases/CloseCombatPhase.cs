@@ -238,6 +238,7 @@
                 ccA.sideWithAmbushStatus = ww2t.scenario.attacker;
             else if (bTotal <= aTotal - 3)
                 ccA.sideWithAmbushStatus = ww2t.scenario.defender;
+            ccA.CalculateOdds();
 
             ViewEvent ev = new ViewEvent();
             ev.AddLocation(ccA.location);

@@ -40,6 +40,8 @@ public abstract class AbstractPhase : AbstractFact, Phase {
 	}
 
 	public virtual void Refresh() {
+		ww2t.scenarioPlayer.CheckEventQueue();
+		ww2t.scenarioPlayer.Test();
 		Test_UI(ww2t.guiActor);
 	}
 
