@@ -225,11 +225,13 @@ public class WW2T : AbstractFact {
 		isLogWrittenToDisk = true;
 		LogToDisk(LOG_RANDOM_SEED + UnityEngine.Random.seed);
 		vM.Log("Writing log file " + logFileName);
+		scenarioPlayer.Test();
 	}
 
 	public void StopLogFile(string actor) {
 		CleanUpLogOnDestroy();
 		vM.Log("Log file closed");
+		scenarioPlayer.Test();
 	}
 
 	public void LogToDisk(string line) {
