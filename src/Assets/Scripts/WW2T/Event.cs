@@ -22,6 +22,7 @@ using UnityEngine;
 [XmlInclude(typeof(WW2TSetupUnitsEvent))]
 [XmlInclude(typeof(WW2TWithdrawFromAmbushEvent))]
 [XmlInclude(typeof(WW2TAbandonSWEvent))]
+[XmlInclude(typeof(WW2TConfirmCapitulationEvent))]
 public class WW2TEvent : AbstractFact {
 
 	public bool isBlocking;

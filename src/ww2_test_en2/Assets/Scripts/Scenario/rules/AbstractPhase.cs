@@ -40,12 +40,12 @@ public abstract class AbstractPhase : AbstractFact, Phase {
 	}
 
 	public virtual void Refresh() {
-		ww2t.scenarioPlayer.CheckEventQueue();
 		ww2t.scenarioPlayer.Test();
 		Test_UI(ww2t.guiActor);
 	}
 
 	public virtual void Test_UI(string actor) {
+		ww2t.scenarioPlayer.CheckEventQueue();
 		if (actor == ww2t.guiActor && IsCurrentPhase()) {
 			vM.Display(TestCanEndPhase(actor) ? "EnableButton" : "DisableButton", "End Phase");
 		}
@@ -76,6 +76,7 @@ public abstract class AbstractPhase : AbstractFact, Phase {
 	public bool Command_EndPhase(string actor) {
 		if (IsCurrentPhase()) {
 			EndPhaseCommand(actor);
+			return false;
 		}
 		return true;
 	}
