@@ -63,7 +63,7 @@ public class BypassRule : AbstractPhaseRule {
             originLocation = ww2t.selection.GetPlayerCounters(actor, actor)[0].location;
 
             if (!hex.IsBuilding() &&
-                !hex.IsWood()) {
+                !hex.IsWood() || !hex.ContainsLocation(Location.TYPE_EXTERNAL)) {
                 tooltip = Tooltip.TOOLTIP_BYPASS_TERRAIN;
                 canDo = false;
             }

@@ -126,7 +126,7 @@ public class ReassembleSWRule: AbstractPhaseRule {
 		} else {
 			Log ();
 		}
-		return canReassembleSW;
+		return canReassembleSW || phase != ww2t.scenarioPlayer.GetCurrentPhase();
 	}
 	
 	public bool Command_AskCanReassembleSW(string actor, string item) {

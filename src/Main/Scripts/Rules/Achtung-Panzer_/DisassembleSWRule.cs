@@ -198,7 +198,7 @@ public class DisassembleSWRule : AbstractPhaseRule
 			Log();
 		}
 		
-		return bClear;
+		return bClear || phase != ww2t.scenarioPlayer.GetCurrentPhase();
 	}
 	
 	/**

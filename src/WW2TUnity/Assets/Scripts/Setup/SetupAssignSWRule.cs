@@ -122,7 +122,7 @@ public class SetupAssignSWRule : AbstractPhaseRule
         } else {
             Log ();
         }
-        return assign;
+        return assign || phase != ww2t.scenarioPlayer.GetCurrentPhase ();
     }
 
     public bool Command_AskCanSetupAssignSW (string actor, string item)

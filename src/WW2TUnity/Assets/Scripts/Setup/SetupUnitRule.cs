@@ -178,7 +178,7 @@ public class SetupUnitRule : AbstractPhaseRule
         } else {
             Log ();
         }
-        return setup;
+        return setup || phase != ww2t.scenarioPlayer.GetCurrentPhase ();
     }
 
     public bool Command_AskCanSetupUnit (string actor, string item)

@@ -294,7 +294,7 @@ public class ThrowDCRule : AbstractPhaseRule
 			Log ();
 		}
 		
-		return result;
+		return result || phase != ww2t.scenarioPlayer.GetCurrentPhase();
 	}
 
     public bool Command_AskCanThrowDC(string actor, string item)
