@@ -35,14 +35,18 @@ public class PerformSearchRule : AbstractPhaseRule {
 
 	public override bool Test (string actor) {
 		canDo = base.Test (actor);
+		if (canDo && ww2t.selection.GetHexes (actor).Count == 0 && searchableHexesOtherThanOwn > 0) {
+			tooltip = Tooltip.TOOLTIP_PERFORM_SEARCH_HEXES + searchableHexesOtherThanOwn;
+			canDo = false;
+		}
 		if (canDo && ww2t.selection.GetHexes (actor).Count > searchableHexesOtherThanOwn) {
-			tooltip = "Select at most " + searchableHexesOtherThanOwn + " Hexes adjacent to the searching Units";
+			tooltip = Tooltip.TOOLTIP_PERFORM_SEARCH_HEX_COUNT + searchableHexesOtherThanOwn;
 			canDo = false;
 		}
 		if (canDo) {
 			foreach (Hex hex in ww2t.selection.GetHexes (actor)) {
 				if (!hex.IsAdjacent (originLocation.hex)) {
-					tooltip = "Select at most " + searchableHexesOtherThanOwn + " Hexes adjacent to the searching Units";
+					tooltip = Tooltip.TOOLTIP_PERFORM_SEARCH_HEX_ADJACENT;
 					canDo = false;
 					break;
 				}

@@ -198,7 +198,7 @@ public class WW2TFireAttackEvent : WW2TEvent {
 			ww2t.scenario.QueueEventFirst(new WW2TFireAttackEvent(WW2TEvent.NON_BLOCKING, actor, response, responseFireGroup, ww2t.scenario.phaseName));
 		} else {
 			//Normal consequence
-			fireGroup.sws[0].isPossessedByInfantry.UseSupportWeapon(fireGroup.sws[0]);
+			fireGroup.sws[0].isPossessedByInfantry?.UseSupportWeapon(fireGroup.sws[0]);
 			fireGroup.sws[0].Destroy();
 			foreach (Infantry infantry in fireGroup.infantryLosingInherentFirepower) {
 				infantry.LoseInherentFirepower();

@@ -207,7 +207,7 @@ public class RecoverSWRule: AbstractPhaseRule {
 		} else {
 			Log ();
 		}
-		return canRecoverSW;
+		return canRecoverSW || phase != ww2t.scenarioPlayer.GetCurrentPhase();
 	}
 	
 	public bool Command_AskCanRecoverSW(string actor, string item) {
