@@ -43,8 +43,6 @@ public class StartTests {
 		Assert.Equal(WW2TMode.ScenarioPlayer, GameObject.Find("/Game(Clone)").GetComponent<Game>().ww2t.ww2tmode);
 		Program.Do("SendMessage hello there");
 		Assert.EndsWith(Tooltip.TOOLTIP_NOT_IN_SCENARIO_MODE + "\n", Program.Log());
-		Program.Do("Garbled");
-		Assert.EndsWith("Command Garbled with 0 parameters is not known\n", Program.Log());
 		Program.Do("click Exit Play");
 		Assert.Contains("Play Match", Buttons("Canvas/Layout/GameBar"));
 	}

@@ -55,6 +55,7 @@ public class WW2T : AbstractFact {
 		Add(inspection);
 		dice = new Dice();
 		Add(dice);
+		scenarioPlayer = new ScenarioPlayer(this);
 		Add(webService);
 	}
 
@@ -70,7 +71,6 @@ public class WW2T : AbstractFact {
 	public void OpenScenarioPlayer() {
 		LoadCharts();
 		ww2tmode = WW2TMode.ScenarioPlayer;
-		scenarioPlayer = new ScenarioPlayer(this);
 		Add(scenarioPlayer);
 	}
 
@@ -274,13 +274,15 @@ public class WW2T : AbstractFact {
 	}
 
 	public void CloseScenarioPlayer() {
-		if (ww2tmode == WW2TMode.Scenario) {
+		bool wasPlaying = ww2tmode == WW2TMode.Scenario;
+		if (wasPlaying) {
 			StopScenarioPlayer();
-			Remove(scenarioPlayer);
+		}
+		Remove(scenarioPlayer);
+		scenarioPlayer = new ScenarioPlayer(this);
+		if (wasPlaying) {
 			OpenScenarioPlayer();
 		} else {
-			Remove(scenarioPlayer);
-			scenarioPlayer = null;
 			ShowMainMenu();
 		}
 	}

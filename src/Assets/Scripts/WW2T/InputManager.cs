@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 public enum GameMode {
@@ -38,7 +37,6 @@ public class InputManager {
 	public GameInput gameInput;
 	public WW2T ww2t;
 	public ConsoleInputNew consoleInput;
-	private List<InputInterface> inputs = new List<InputInterface>();
 
 	public InputManager(Game game_, GameInput gameInput_, WW2T ww2t_) {
 		game = game_;
@@ -47,7 +45,6 @@ public class InputManager {
 	}
 
 	public void AddInput(InputInterface input) {
-		inputs.Add(input);
 		input.SetInputManager(this);
 	}
 

@@ -34,7 +34,7 @@ public class Selection : AbstractFact {
     }
 
     public void Command_DeselectAll(string actor) {
-        if((ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
+        if((ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
         this.DeselectAllPlayerCounters(actor);
         this.DeselectAllLocations(actor);
         this.DeselectAllSetupAreas(actor);
@@ -42,7 +42,7 @@ public class Selection : AbstractFact {
     }
 
     public void Command_SelectHex(string actor, string x_, string y_) {
-        if((ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
+        if((ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
         int x = int.Parse(x_);
         int y = int.Parse(y_);
 
@@ -62,7 +62,7 @@ public class Selection : AbstractFact {
     }
 
     public void Command_SelectHexAdd(string actor, string x_, string y_) {
-        if((ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
+        if((ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
         int x = int.Parse(x_);
         int y = int.Parse(y_);
 
@@ -80,7 +80,7 @@ public class Selection : AbstractFact {
     }
 
     public void Command_SelectHexSide(string actor, string x_, string y_, string direction_) {
-        if((ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
+        if((ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
         int x = int.Parse(x_);
         int y = int.Parse(y_);
         Hex h = ww2t.map.GetHex(x, y);
@@ -99,7 +99,7 @@ public class Selection : AbstractFact {
     }
 
     public void Command_SelectHexSideAdd(string actor, string x_, string y_, string direction_) {
-        if((ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
+        if((ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
         int x = int.Parse(x_);
         int y = int.Parse(y_);
         Hex h = ww2t.map.GetHex(x, y);
@@ -117,7 +117,7 @@ public class Selection : AbstractFact {
     }
 
     public void Command_SelectHexVertex(string actor, string x_, string y_, string direction_) {
-        if((ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
+        if((ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
         int x = int.Parse(x_);
         int y = int.Parse(y_);
         Hex h = ww2t.map.GetHex(x, y);
@@ -136,7 +136,7 @@ public class Selection : AbstractFact {
     }
 
     public void Command_SelectHexVertexAdd(string actor, string x_, string y_, string direction_) {
-        if((ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
+        if((ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
         int x = int.Parse(x_);
         int y = int.Parse(y_);
         Hex h = ww2t.map.GetHex(x, y);
@@ -154,7 +154,7 @@ public class Selection : AbstractFact {
     }
 
     public void Command_SelectLocation(string actor, string locationID_) {
-        if((ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
+        if((ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
         int locationID = int.Parse(locationID_);
         Location l = ww2t.map.GetLocationByID(locationID);
         if(l != null) {
@@ -169,7 +169,7 @@ public class Selection : AbstractFact {
     }
 
     public void Command_SelectSetupArea(string actor, string setupAreaID_) {
-        if((ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
+        if((ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
         int setupAreaID = int.Parse(setupAreaID_);
         SetupArea sA = (SetupArea)ww2t.scenario.GetCounterByID(setupAreaID);
         if(sA != null) {
@@ -183,7 +183,7 @@ public class Selection : AbstractFact {
     }
 
     public void Command_SelectLocationAdd(string actor, string locationID_) {
-        if((ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
+        if((ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
         int locationID = int.Parse(locationID_);
         Location l = ww2t.map.GetLocationByID(locationID);
         if(l != null) {
@@ -198,7 +198,7 @@ public class Selection : AbstractFact {
     }
 
     public void Command_SelectPlayerCountersNew(string actor, string id_) {
-        if((ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
+        if((ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
         int id = int.Parse(id_);
         PlayerCounter pC = (PlayerCounter)ww2t.scenario.GetCounterByID(id);
         Hex hex = pC.hex;
@@ -246,7 +246,7 @@ public class Selection : AbstractFact {
     }
 
     public void Command_SelectPlayerCountersAdd(string actor, string id_) {
-        if((ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
+        if((ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
         int id = int.Parse(id_);
         PlayerCounter pC = (PlayerCounter)ww2t.scenario.GetCounterByID(id);
         Hex hex = pC.hex;
@@ -279,7 +279,7 @@ public class Selection : AbstractFact {
     }
 
     public void Command_SelectCounter(string actor, string id_) {
-        if((ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer?.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
+        if((ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) && !ww2t.game.net.isConnectedToOtherPlayer) { return; }
         int id = int.Parse(id_);
         PlayerCounter pC = (PlayerCounter)ww2t.scenario.GetCounterByID(id);
 

@@ -10,10 +10,6 @@ public abstract class AbstractPhase : AbstractFact, Phase {
 	protected bool canEndPhase;
 	protected string tooltipEndPhase = string.Empty;
 
-	public override void IsInitialized() {
-		base.IsInitialized();
-	}
-
 	public override void Remove() {
 		foreach (Rule rule in rules) {
 			ww2t.Remove(rule);
@@ -70,7 +66,7 @@ public abstract class AbstractPhase : AbstractFact, Phase {
 	}
 
 	public bool IsCurrentPhase() {
-		return ww2t.scenarioPlayer != null && ww2t.scenarioPlayer.GetCurrentPhase() == this;
+		return ww2t.scenarioPlayer.GetCurrentPhase() == this;
 	}
 
 	public bool Command_EndPhase(string actor) {
