@@ -61,9 +61,14 @@ public static class Program {
 
 	public static void Do(string line) {
 		Console.WriteLine("> " + line);
+		Engine.Guard(() => Handle(line));
+		Frames();
+	}
+
+	static void Handle(string line) {
 		if (line.StartsWith("click ")) {
 			string label = line.Substring(6).Replace("\\n", "\n");
-			Button button = Find<Button>().FirstOrDefault(b => b.interactable && b.GetComponentInChildren<Text>() != null && b.GetComponentInChildren<Text>().text == label);
+			Button button = Find<Button>().LastOrDefault(b => b.interactable && b.GetComponentInChildren<Text>() != null && b.GetComponentInChildren<Text>().text == label);
 			if (button == null) {
 				Console.WriteLine("No active button " + line.Substring(6));
 			} else {
@@ -79,12 +84,41 @@ public static class Program {
 				field.text = parts.Length > 1 ? parts[1] : string.Empty;
 				field.onEndEdit.Invoke(field.text);
 			}
+		} else if (line == "show") {
+			foreach (GameObject root in Engine.Roots) {
+				Show(root.transform);
+			}
+		} else if (line.StartsWith("show ")) {
+			GameObject target = GameObject.Find(line.Substring(5));
+			if (target == null) {
+				Console.WriteLine("No object " + line.Substring(5));
+			} else {
+				Show(target.transform);
+			}
 		} else {
 			ConsoleInputNew console = Find<ConsoleInputNew>().FirstOrDefault();
 			console.inputField.text = line;
 			console.CaptureInput();
 		}
-		Frames();
+	}
+
+	static void Show(Transform t) {
+		if (!t.gameObject.activeInHierarchy || t.GetComponent<ConsoleViewNew>() != null) {
+			return;
+		}
+		Text text = t.GetComponentInChildren<Text>();
+		if (t.GetComponent<Button>() != null) {
+			Console.WriteLine("[" + (text == null ? t.name : text.text).Replace("\n", "\\n") + "]" + (t.GetComponent<Button>().interactable ? "" : " (not interactable)"));
+		} else if (t.GetComponent<InputField>() != null) {
+			Console.WriteLine(t.name.Replace(' ', '_') + ": " + t.GetComponent<InputField>().text);
+		} else {
+			if (t.GetComponent<Text>() != null && text.text.Length > 0) {
+				Console.WriteLine(text.text.Replace("\n", "\\n"));
+			}
+			foreach (Transform child in t) {
+				Show(child);
+			}
+		}
 	}
 
 	public static string Log() {
@@ -190,8 +224,9 @@ public static class Program {
 			} else if (typeof(Component).IsAssignableFrom(f.FieldType)) {
 				f.SetValue(c, go.transform.Find(value.Replace('_', ' ')).GetComponent(f.FieldType));
 			} else if (f.FieldType == typeof(Vector2)) {
-				string[] xy = value.Split(',');
-				f.SetValue(c, new Vector2(float.Parse(xy[0]), float.Parse(xy[1])));
+				f.SetValue(c, Point(value));
+			} else if (f.FieldType == typeof(Vector2[])) {
+				f.SetValue(c, value.Split(';').Select(Point).ToArray());
 			} else if (f.FieldType.IsEnum) {
 				f.SetValue(c, Enum.Parse(f.FieldType, value));
 			} else if (f.FieldType.IsArray) {
@@ -206,6 +241,11 @@ public static class Program {
 			return;
 		}
 		throw new ArgumentException("No field " + name + " on " + go.name);
+	}
+
+	static Vector2 Point(string value) {
+		string[] xy = value.Split(',');
+		return new Vector2(float.Parse(xy[0]), float.Parse(xy[1]));
 	}
 
 	static void CopyFolder(string from, string to) {

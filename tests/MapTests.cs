@@ -30,7 +30,7 @@ public class MapTests {
 		Assert.Equal(2f, map.GetHex(6, 1).GetObstacleHeight());
 		Assert.True(map.GetHex(6, 2).GetTerrain().Is(typeof(WoodBuilding)));
 		Assert.Equal(1f, map.GetHex(6, 2).GetObstacleHeight());
-		RaycastHit2D hit = Physics2D.Raycast(map.GetHex(2, 2).worldPos + new Vector2(30f, 40f), Vector2.zero, 500f, 1 << Game.LAYER_MASK_MAP_TERRAIN);
+		RaycastHit2D hit = Physics2D.Raycast(map.GetHex(2, 2).worldPos + new Vector2(20f, 40f), Vector2.zero, 500f, 1 << Game.LAYER_MASK_MAP_TERRAIN);
 		Assert.Same(map.GetHex(2, 2).GetLocation(), hit.transform.GetComponent<TerrainLinecastIdentifier>().location);
 	}
 
@@ -48,6 +48,14 @@ public class MapTests {
 		LineOfSight fireLane = LOS(map, 2, 0, 0, 2, 4, true);
 		Assert.True(fireLane.hasLOS);
 		Assert.Equal(0f, fireLane.hindranceDRM);
+	}
+
+	[Fact]
+	public void LOSPassingBesideAHexCornerIsClear() {
+		Map map = LoadSmallMap();
+		LineOfSight los = new LineOfSight(map.ww2t, map.GetLocationByID(57), map.GetLocationByID(22), true, false);
+		Assert.True(los.hasLOS);
+		Assert.Equal(1f, los.hindranceDRM);
 	}
 
 	[Fact]

@@ -183,8 +183,7 @@ public class MatchTests {
 	[Fact]
 	public void ACapitulationRefusedGoesOnAndOneAcceptedEndsTheMatch() {
 		OpenInRally();
-		Do("click Capitulate");
-		GameObject.Find("Canvas/Dialog(Clone)").GetComponentsInChildren<Button>().First(b => b.GetComponentInChildren<Text>().text == "Capitulate").onClick.Invoke();
+		Do("click Capitulate", "click Capitulate");
 		Click("Don't accept Capitulation");
 		Assert.Contains("Capitulation not accepted Russian", Program.Log());
 		Assert.Null(game.ww2t.scenarioPlayer.GetBlockingEvent());

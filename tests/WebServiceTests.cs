@@ -89,7 +89,7 @@ public class WebServiceTests {
 		string id = webService.matchLoaded.id.ToString();
 		Program.Do("click Show\\nmy Matches");
 		Assert.Contains(id + "|small_scenario|hal [Elo 1000]|Open (0 applications)|Yes|Created", Lines());
-		foreach (string guest in new[] { "gus", "ida" }) {
+		foreach (string guest in new[] { "ida", "gus" }) {
 			Login(guest, "pw");
 			Program.Do("click Show\\nall Matches");
 			Program.Do("click " + id);

@@ -139,7 +139,7 @@ public static class PhotonNetwork {
 
 	public static void DispatchIncomingCommands() {
 		Action a;
-		while (incoming.TryDequeue(out a)) a();
+		while (incoming.TryDequeue(out a)) Engine.Guard(a);
 	}
 
 	internal static void RPC(PhotonView view, string methodName, PhotonTargets target, object[] parameters) {

@@ -23,15 +23,26 @@ namespace UnityEngine {
 		public static void Spawn(GameObject go) { go.prefab = false; roots.Add(go); go.Activate(); }
 
 		public static object Call(object target, string method, params object[] args) {
+			object result = null;
 			for (Type t = target.GetType(); t != null; t = t.BaseType) {
 				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					if (m.Name != method) continue;
 					ParameterInfo[] ps = m.GetParameters();
-					if (ps.Length == 0) return m.Invoke(target, null);
-					if (ps.Length == args.Length) return m.Invoke(target, args);
+					if (ps.Length == 0 || ps.Length == args.Length) {
+						Guard(() => result = m.Invoke(target, ps.Length == 0 ? null : args));
+						return result;
+					}
 				}
 			}
 			return null;
+		}
+
+		public static void Guard(Action action) {
+			try {
+				action();
+			} catch (Exception e) {
+				Debug.LogException(e is TargetInvocationException ? e.InnerException : e);
+			}
 		}
 
 		public static void Frame() {
@@ -55,7 +66,9 @@ namespace UnityEngine {
 
 		internal static void Step(Coroutine c) {
 			if (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy) { coroutines.Remove(c); return; }
-			if (!c.routine.MoveNext()) { coroutines.Remove(c); return; }
+			bool more = false;
+			Guard(() => more = c.routine.MoveNext());
+			if (!more) { coroutines.Remove(c); return; }
 			if (c.routine.Current is WaitForSeconds w) c.waitUntil = Time.time + w.seconds;
 		}
 

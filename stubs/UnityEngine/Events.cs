@@ -20,7 +20,7 @@ namespace UnityEngine.Events {
 		public void AddListener(UnityAction call) { listeners.Add(call); }
 		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
 		public override void RemoveAllListeners() { listeners.Clear(); }
-		public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
+		public void Invoke() { Engine.Guard(() => { foreach (UnityAction a in listeners.ToArray()) a(); }); }
 	}
 
 	public class UnityEvent<T0> : UnityEventBase {
@@ -29,6 +29,6 @@ namespace UnityEngine.Events {
 		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
 		public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
 		public override void RemoveAllListeners() { listeners.Clear(); }
-		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0); }
+		public void Invoke(T0 arg0) { Engine.Guard(() => { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0); }); }
 	}
 }

@@ -128,7 +128,7 @@ namespace UnityEngine {
 	}
 
 	public static class Random {
-		static uint state;
+		static uint state = (uint)DateTime.Now.Ticks;
 		public static int seed { get { return (int)state; } set { state = (uint)value; } }
 		static uint Next() { state = state * 1103515245u + 12345u; return state >> 8; }
 		public static int Range(int min, int max) { return max <= min ? min : min + (int)(Next() % (uint)(max - min)); }

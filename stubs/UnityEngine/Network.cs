@@ -135,7 +135,7 @@ namespace UnityEngine {
 		}
 
 		internal static void Deliver() {
-			while (inbox.TryDequeue(out Action a)) a();
+			while (inbox.TryDequeue(out Action a)) Engine.Guard(a);
 		}
 
 		static Peer Open(TcpClient tcp) {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's 2D physics: box colliders on active scene objects, and Raycast/Linecast queries that return the colliders met, nearest first.
+// Stand-in for Unity's 2D physics: box and polygon colliders on active scene objects, and Raycast/Linecast queries that return the colliders met, nearest first.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,9 +8,18 @@ namespace UnityEngine {
 	public class Collider2D : Behaviour {
 		public bool isTrigger;
 		public Vector2 offset;
+		internal virtual Vector2[] Corners() { return new Vector2[0]; }
 	}
 
-	public class BoxCollider2D : Collider2D { public Vector2 size = Vector2.one; }
+	public class BoxCollider2D : Collider2D {
+		public Vector2 size = Vector2.one;
+		internal override Vector2[] Corners() { return new[] { new Vector2(-size.x, -size.y), new Vector2(size.x, -size.y), new Vector2(size.x, size.y), new Vector2(-size.x, size.y) }.Select(c => c * 0.5f).ToArray(); }
+	}
+
+	public class PolygonCollider2D : Collider2D {
+		public Vector2[] points = new Vector2[0];
+		internal override Vector2[] Corners() { return points; }
+	}
 
 	public struct RaycastHit2D {
 		public Collider2D collider;
@@ -34,25 +43,32 @@ namespace UnityEngine {
 		static IEnumerable<RaycastHit2D> Cast(Vector2 origin, Vector2 direction, float length, int layerMask) {
 			List<RaycastHit2D> hits = new List<RaycastHit2D>();
 			foreach (GameObject root in Engine.roots.ToList()) {
-				foreach (BoxCollider2D box in root.GetComponentsInChildren<BoxCollider2D>()) {
-					if (!box.isActiveAndEnabled || (layerMask & (1 << box.gameObject.layer)) == 0) continue;
-					Vector3 scale = box.transform.lossyScale;
-					Vector2 center = (Vector2)box.transform.position + new Vector2(box.offset.x * scale.x, box.offset.y * scale.y);
-					Vector2 half = new Vector2(Math.Abs(box.size.x * scale.x), Math.Abs(box.size.y * scale.y)) * 0.5f;
-					float enter = 0, exit = length;
-					if (!Slab(origin.x, direction.x, center.x - half.x, center.x + half.x, ref enter, ref exit) || !Slab(origin.y, direction.y, center.y - half.y, center.y + half.y, ref enter, ref exit)) continue;
-					hits.Add(new RaycastHit2D { collider = box, point = origin + direction * enter, distance = enter, fraction = float.IsInfinity(length) || length == 0 ? 0 : enter / length });
+				foreach (Collider2D collider in root.GetComponentsInChildren<Collider2D>()) {
+					if (!collider.isActiveAndEnabled || (layerMask & (1 << collider.gameObject.layer)) == 0) continue;
+					Vector3 scale = collider.transform.lossyScale;
+					Vector2[] c = collider.Corners().Select(p => (Vector2)collider.transform.position + new Vector2((p.x + collider.offset.x) * scale.x, (p.y + collider.offset.y) * scale.y)).ToArray();
+					float enter = Inside(origin, c) ? 0 : c.Select((a, i) => Cross(origin, direction, a, c[(i + 1) % c.Length])).DefaultIfEmpty(float.PositiveInfinity).Min();
+					if (float.IsInfinity(enter) || enter > length) continue;
+					hits.Add(new RaycastHit2D { collider = collider, point = origin + direction * enter, distance = enter, fraction = float.IsInfinity(length) || length == 0 ? 0 : enter / length });
 				}
 			}
 			return hits.OrderBy(h => h.distance);
 		}
 
-		static bool Slab(float origin, float direction, float min, float max, ref float enter, ref float exit) {
-			if (direction == 0) return origin >= min && origin <= max;
-			float t1 = (min - origin) / direction, t2 = (max - origin) / direction;
-			enter = Math.Max(enter, Math.Min(t1, t2));
-			exit = Math.Min(exit, Math.Max(t1, t2));
-			return enter <= exit;
+		static bool Inside(Vector2 p, Vector2[] c) {
+			bool inside = false;
+			for (int i = 0, j = c.Length - 1; i < c.Length; j = i++) {
+				if ((c[i].y > p.y) != (c[j].y > p.y) && p.x < (c[j].x - c[i].x) * (p.y - c[i].y) / (c[j].y - c[i].y) + c[i].x) inside = !inside;
+			}
+			return inside;
+		}
+
+		static float Cross(Vector2 origin, Vector2 direction, Vector2 a, Vector2 b) {
+			Vector2 edge = b - a, toA = a - origin;
+			float denominator = direction.x * edge.y - direction.y * edge.x;
+			if (denominator == 0) return float.PositiveInfinity;
+			float t = (toA.x * edge.y - toA.y * edge.x) / denominator, u = (toA.x * direction.y - toA.y * direction.x) / denominator;
+			return t >= 0 && u >= 0 && u <= 1 ? t : float.PositiveInfinity;
 		}
 	}
 }
