@@ -181,6 +181,22 @@ public class MatchTests {
 	}
 
 	[Fact]
+	public void SaveMatchAsWithNoNameKeepsTheMatchSavingUnderItsName() {
+		Open();
+		Do("click Save Match As...", "type File_Inspector_Input ", "click Save Match As", "click Save Match");
+		Assert.Equal("m1", game.ww2t.match.name);
+		Assert.EndsWith("Match m1 saved\n", Program.Log());
+	}
+
+	[Fact]
+	public void ALocalInspectLeavesTheCommandIndex() {
+		Open();
+		int index = game.ww2t.scenario.commandIndex;
+		Do("InspectHex False False False 3 3");
+		Assert.Equal(index, game.ww2t.scenario.commandIndex);
+	}
+
+	[Fact]
 	public void ACapitulationRefusedGoesOnAndOneAcceptedEndsTheMatch() {
 		OpenInRally();
 		Do("click Capitulate");

@@ -125,6 +125,25 @@ public class UiTests {
 	}
 
 	[Fact]
+	public void ShowHideObjectivesMarksTheVictoryConditionLocationsWithTheDescriptionClosed() {
+		Game game = OpenMatch();
+		Program.Do("click Show/Hide Objectives [V]");
+		Assert.Equal(game.ww2t.map.GetLocationByID(57).hex.worldPos, (Vector2)GameObject.Find("Map View(Clone)/Objective 57").transform.position);
+		Assert.NotNull(GameObject.Find("Map View(Clone)/Objective 58"));
+		Program.Do("click Show/Hide Objectives [V]");
+		Assert.Null(GameObject.Find("Map View(Clone)/Objective 57"));
+	}
+
+	[Fact]
+	public void SaveScenarioAfterSaveScenarioAsLeavesTheOriginal() {
+		OpenScenario();
+		string original = File.ReadAllText(Path.Combine(Game.CONFIG[Game.CONFIG_DIR_SCENARIOS], "demo_scenario"));
+		Program.Do("SaveScenarioAs True True True ostfront_7");
+		Program.Do("click Save Scenario");
+		Assert.Equal(original, File.ReadAllText(Path.Combine(Game.CONFIG[Game.CONFIG_DIR_SCENARIOS], "demo_scenario")));
+	}
+
+	[Fact]
 	public void MapShowsEachCounterOnItsHexAndFollowsSelectingMovingAndRemoving() {
 		Game game = OpenScenario();
 		foreach (PlayerCounter counter in game.ww2t.scenario.counters.OfType<PlayerCounter>()) {

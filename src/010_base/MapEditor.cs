@@ -79,6 +79,10 @@ public class MapEditor : AbstractFact {
     }
 
     public void Command_SaveMap(string actor) {
+        if (ww2t.map == null) {
+            vM.Log("Could not save map " + filename + ", no map open", Game.LOG_TYPE_ERROR);
+            return;
+        }
         string xml = Game.SerializeObject(ww2t.map, new XmlSerializer(typeof(Map)));
         using (StreamWriter writer = new StreamWriter(Path.Combine(Game.CONFIG[Game.CONFIG_DIR_MAPS], filename))) {
             writer.Write(xml);

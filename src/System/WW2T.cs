@@ -146,7 +146,7 @@ public class WW2T : AbstractFact {
 	}
 
 	public void Do(int index, string actor, string action, object[] parameters, bool isLogged, bool sendOverNetwork, bool isShownInLog) {
-		if (index == INCREASE_COMMAND_INDEX && scenario != null) {
+		if (index == INCREASE_COMMAND_INDEX && scenario != null && isLogged) {
 			scenario.commandIndex++;
 			index = scenario.commandIndex;
 		}
@@ -220,7 +220,13 @@ public class WW2T : AbstractFact {
 	}
 
 	public void StartLogFile(string logFileName) {
-		logWriter = new StreamWriter(Path.Combine(Game.CONFIG[Game.CONFIG_DIR_LOG], logFileName));
+		try {
+			logWriter = new StreamWriter(Path.Combine(Game.CONFIG[Game.CONFIG_DIR_LOG], logFileName));
+		} catch (Exception e) {
+			Game.DefNull(e);
+			vM.Log("Could not write log file " + logFileName, Game.LOG_TYPE_ERROR);
+			return;
+		}
 		logWriter.AutoFlush = true;
 		isLogWrittenToDisk = true;
 		LogToDisk(LOG_RANDOM_SEED + UnityEngine.Random.seed);
@@ -249,7 +255,15 @@ public class WW2T : AbstractFact {
 	}
 
 	public void ReadLogFileTimed(string actor, string logFileName, string deltaTime) {
-		game.StartCoroutine(ReadLogFile(File.ReadAllLines(Path.Combine(Game.CONFIG[Game.CONFIG_DIR_LOG], logFileName)), float.Parse(deltaTime, System.Globalization.CultureInfo.InvariantCulture)));
+		string[] lines;
+		try {
+			lines = File.ReadAllLines(Path.Combine(Game.CONFIG[Game.CONFIG_DIR_LOG], logFileName));
+		} catch (Exception e) {
+			Game.DefNull(e);
+			vM.Log("Could not read log file " + logFileName, Game.LOG_TYPE_ERROR);
+			return;
+		}
+		game.StartCoroutine(ReadLogFile(lines, float.Parse(deltaTime, System.Globalization.CultureInfo.InvariantCulture)));
 	}
 
 	private System.Collections.IEnumerator ReadLogFile(string[] lines, float deltaTime) {

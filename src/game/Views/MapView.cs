@@ -16,6 +16,7 @@ public class MapView : AbstractView
     private GameObject hexVertexCursor;
     private GameObject counterCursor;
     private bool isWatchingOpponent;
+    private bool areObjectivesVisible;
     private int lineOfSights;
 
     public override void IsInitialized()
@@ -126,6 +127,20 @@ public class MapView : AbstractView
     {
         areCountersVisible = !areCountersVisible;
         countersRoot.gameObject.SetActive(areCountersVisible);
+    }
+
+    public void ShowHideVictoryConditions(string item)
+    {
+        areObjectivesVisible = !areObjectivesVisible;
+        RemoveMarkers("Objective ");
+        VictoryConditionControlLocations victoryCondition = vM.game.ww2t.scenario == null ? null : vM.game.ww2t.scenario.victoryCondition as VictoryConditionControlLocations;
+        if (areObjectivesVisible && victoryCondition != null)
+        {
+            foreach (int id in victoryCondition.locationIDs)
+            {
+                SetMarker("Objective " + id, vM.game.ww2t.map.GetLocationByID(id).hex.worldPos);
+            }
+        }
     }
 
     public void SwitchPlayer()

@@ -93,7 +93,18 @@ public class Match : AbstractFact
 
 	public static void SaveAs(Match match, string name, ViewManager vM, out string scenarioMD5)
 	{
+		string oldName = match.name;
 		match.name = name;
-		Save(match, vM, out scenarioMD5, false);
+		scenarioMD5 = string.Empty;
+		try
+		{
+			Save(match, vM, out scenarioMD5, false);
+		}
+		catch (Exception e)
+		{
+			Game.DefNull(e);
+			match.name = oldName;
+			vM.Log("Could not save match " + name, Game.LOG_TYPE_ERROR);
+		}
 	}
 }

@@ -65,6 +65,7 @@ public class ScenarioEditor : AbstractFact
 	public void Command_SaveScenarioAs(string actor, string filename)
 	{
 		string hash = string.Empty;
+		ww2t.scenario.name = filename;
 		Scenario.SaveScenario (ww2t.scenario, Game.CONFIG[Game.CONFIG_DIR_SCENARIOS], filename, vM, ref hash);
 	}
 
