@@ -44,10 +44,6 @@ public class CloseCombatTests {
 		}
 	}
 
-	static string LastLine() {
-		return Program.Log().Split('\n').Last(l => l.Length > 0).Trim();
-	}
-
 	static string[] Inspector() {
 		return GameObject.Find("Canvas/Layout/Center/Center/Spacer/Close Combat Inspector/Close Combat Inspector Content").GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
 	}
@@ -64,8 +60,7 @@ public class CloseCombatTests {
 		Do("SelectLocation True False True 59", "click Lock Leader", "SwitchPlayer True False True");
 		Do("SelectLocation True False True 59", "AssignSMCToCCMMC True True True 10 7", "click Lock Leader");
 		Do("SelectLocation True False True 57", "AssignSMCToCCMMC True True True 4 2", "click Lock Leader", "SwitchPlayer True False True");
-		Do("SelectLocation True False True 57", "AssignUnitToCCGroup True True True 1 2", "CloseCombat True True True");
-		Assert.Equal(Tooltip.TOOLTIP_CLOSE_COMBAT_NO_GROUP_ASSIGNED, LastLine());
+		Do("SelectLocation True False True 57", "AssignUnitToCCGroup True True True 1 2");
 		Do("AssignUnitToCCGroup True True True 1 20", "SwitchCCAttackMode True True True 1");
 		Assert.Contains("Group #1 #20 vs #2,#4 odds 1-2 DRM -1 not attacking", Inspector());
 		Do("SwitchCCAttackMode True True True 1");

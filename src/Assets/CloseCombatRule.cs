@@ -114,25 +114,6 @@ public class CloseCombatRule : AbstractPhaseRule
 
         if (canDo)
         {
-            List<CloseCombatAttackGroup> groups = actor == ww2t.scenario.attacker ? ccA.attackerGroupsOfAttacker : ccA.defenderGroupsOfDefender;
-            List<CloseCombatAttackGroup> targetGroups = actor == ww2t.scenario.attacker ? ccA.defenderGroupsOfAttacker : ccA.attackerGroupsOfDefender;
-            bool isAssigned = false;
-            for (int rowIx = 0; rowIx < groups.Count; rowIx++)
-            {
-                if (groups[rowIx].units.Count > 0 && targetGroups[rowIx].units.Count > 0)
-                {
-                    isAssigned = true;
-                }
-            }
-            if (!isAssigned)
-            {
-                tooltip = Tooltip.TOOLTIP_CLOSE_COMBAT_NO_GROUP_ASSIGNED;
-                canDo = false;
-            }
-        }
-
-        if (canDo)
-        {
             foreach (Unit u in ccA.GetUnits(actor))
             {
                 if (u.isBroken && u.isInMelee && !ccA.brokenUnitsAssignedForWithdrawel.Contains(u))

@@ -101,9 +101,6 @@ public class WW2T : AbstractFact {
 	}
 
 	public void Add(Fact fact) {
-		if (fact == null || facts.Contains(fact)) {
-			return;
-		}
 		if (fact is AbstractFact) {
 			((AbstractFact)fact).ww2t = this;
 			((AbstractFact)fact).vM = game.vM;
@@ -123,7 +120,7 @@ public class WW2T : AbstractFact {
 	}
 
 	public void Remove(Fact fact) {
-		if (fact == null || !facts.Contains(fact)) {
+		if (fact == null) {
 			return;
 		}
 		facts.Remove(fact);

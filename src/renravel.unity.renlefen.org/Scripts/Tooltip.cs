@@ -290,7 +290,6 @@ public class Tooltip {
     public static string TOOLTIP_CLOSE_COMBAT_SETUP = "Wait while Close Combat locations are determined";
     public static string TOOLTIP_CLOSE_COMBAT_SMC_ALREADY_LOCKED = "SMC already locked";
     public static string TOOLTIP_CLOSE_COMBAT_LOCK_SMC_FIRST = "Both player have to lock their SMC first before Close Combat";
-    public static string TOOLTIP_CLOSE_COMBAT_NO_GROUP_ASSIGNED = "Assign your Units and the enemy Units they attack to one group first";
     public static string TOOLTIP_CLOSE_COMBAT_ALREADY_SUBMITTED = "Close Combat attack has been submitted already";
     public static string TOOLTIP_CLOSE_COMBAT_ALREADY_RESOLVED = "Close Combat attack has been resolved already";
     public static string TOOLTIP_CLOSE_COMBAT_WAIT_FOR_ATTACKER = "Wait for Attacker to submit Close Combat attack first";
