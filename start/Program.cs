@@ -153,10 +153,8 @@ public static class Program {
 			} else if (line.StartsWith("prefab ")) {
 				target = null;
 				Build(new[] { line.Substring(7) }, prefabs, true);
-			} else if (target != null) {
-				target.Add(line);
 			} else {
-				Build(new[] { line }, prefabs, true);
+				target.Add(line);
 			}
 		}
 		Wire();

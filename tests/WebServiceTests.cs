@@ -39,7 +39,7 @@ public class WebServiceTests {
 	}
 
 	static string[] Lines() {
-		return Program.Find<Image>().Where(i => i.name == "WS Line(Clone)").Select(i => string.Join("|", i.GetComponentsInChildren<Text>().Select(t => t.text))).ToArray();
+		return Program.Find<Image>().Where(i => i.name == "WS Line(Clone)").Select(i => string.Join("|", i.gameObject.GetComponentsInChildren<Text>().Select(t => t.text))).ToArray();
 	}
 
 	[Fact]

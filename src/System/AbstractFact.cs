@@ -13,11 +13,8 @@ public interface Rule : Fact {
 
 public interface Phase : Fact {
 	void StartPhase();
-	void EndPhase();
 	void Refresh();
 	void Test_UI(string actor);
-	bool TestCanEndPhase(string actor);
-	void EndPhaseCommand(string actor);
 	void AddRule(Rule rule);
 	void RemoveRule(Rule rule);
 }

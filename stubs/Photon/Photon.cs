@@ -10,9 +10,9 @@ using System.Text;
 using System.Threading;
 using UnityEngine;
 
-public enum ConnectionState { Disconnected, Connecting, Connected, Disconnecting, InitializingApplication }
-public enum DisconnectCause { DisconnectByServerUserLimit, ExceptionOnConnect, DisconnectByServerTimeout, DisconnectByServerLogic, Exception, InvalidAuthentication, MaxCcuReached, InvalidRegion, SecurityExceptionOnConnect, DisconnectByClientTimeout, InternalReceiveException, AuthenticationTicketExpired }
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
+public enum ConnectionState { Disconnected, Connected }
+public enum DisconnectCause { ExceptionOnConnect, DisconnectByServerLogic }
+public enum PhotonTargets { All, Others, MasterClient, AllBuffered }
 
 [AttributeUsage(AttributeTargets.Method)]
 public class PunRPC : Attribute { }
@@ -22,9 +22,6 @@ public class PhotonPlayer {
 	public string NickName = "";
 	public bool IsLocal;
 	public PhotonPlayer(bool isLocal, int actorID, string name) { IsLocal = isLocal; ID = actorID; NickName = name; }
-	public string name { get { return NickName; } set { NickName = value; } }
-	public bool isLocal { get { return IsLocal; } }
-	public bool isMasterClient { get { return PhotonNetwork.masterClient == this; } }
 	public override string ToString() { return "#" + ID.ToString("00") + " '" + NickName + "'"; }
 }
 
@@ -59,9 +56,6 @@ public struct PhotonMessageInfo {
 
 public class PhotonView : UnityEngine.MonoBehaviour {
 	public int viewID;
-	public PhotonPlayer owner;
-	public object[] instantiationData;
-	public bool isMine { get { return owner == null || owner.IsLocal; } }
 	public void RPC(string methodName, PhotonTargets target, params object[] parameters) { PhotonNetwork.RPC(this, methodName, target, parameters); }
 }
 
@@ -145,7 +139,7 @@ public static class PhotonNetwork {
 	internal static void RPC(PhotonView view, string methodName, PhotonTargets target, object[] parameters) {
 		object[] e = { view.viewID, methodName, parameters };
 		if (target == PhotonTargets.All || target == PhotonTargets.AllBuffered) Execute(e);
-		int to = target == PhotonTargets.MasterClient ? masterClient.ID : target.ToString().Contains("ViaServer") ? -1 : 0;
+		int to = target == PhotonTargets.MasterClient ? masterClient.ID : 0;
 		Send(target.ToString().Contains("Buffered") ? 'B' : 'E', to, Serialize(e));
 	}
 
@@ -153,7 +147,6 @@ public static class PhotonNetwork {
 		GameObject go = (GameObject)UnityEngine.Object.Instantiate(Engine.prefabs.Last(g => g.transform.parent == null && g.name == (string)e[0]), new Vector3((float)e[2], (float)e[3], (float)e[4]), new Quaternion((float)e[5], (float)e[6], (float)e[7], (float)e[8]));
 		PhotonView view = go.GetComponent<PhotonView>();
 		view.viewID = (int)e[1];
-		view.instantiationData = (object[])e[9];
 		views[view.viewID] = view;
 		foreach (MonoBehaviour m in go.GetComponents<MonoBehaviour>()) Engine.Call(m, "OnPhotonInstantiate", new PhotonMessageInfo(sender, 0, view));
 		return go;
@@ -270,9 +263,7 @@ public static class PhotonNetwork {
 
 namespace Photon {
 
-	public class MonoBehaviour : UnityEngine.MonoBehaviour {
-		public PhotonView photonView { get { return GetComponent<PhotonView>(); } }
-	}
+	public class MonoBehaviour : UnityEngine.MonoBehaviour { }
 
 	public class PunBehaviour : MonoBehaviour {
 		public virtual void OnConnectedToPhoton() { }

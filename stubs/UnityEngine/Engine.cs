@@ -92,13 +92,11 @@ namespace UnityEngine {
 	public static class Time {
 		public static float time;
 		public static int frameCount;
-		public static float deltaTime { get { return Engine.deltaTime; } }
-		public static float realtimeSinceStartup { get { return time; } }
 	}
 
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor, WebGLPlayer }
-	public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum RuntimePlatform { OSXEditor, WindowsEditor, LinuxPlayer }
+	public enum SystemLanguage { Catalan, Chinese, English, French, German, Italian, Japanese, Korean, Portuguese, Russian, Spanish }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
 	public static class Application {
 		public static string dataPath = System.IO.Directory.GetCurrentDirectory();
@@ -108,15 +106,12 @@ namespace UnityEngine {
 		public static int targetFrameRate;
 		public static int loadedLevel;
 		public static bool isQuitting;
-		public static bool isEditor { get { return false; } }
 		public static void LoadLevel(int level) { loadedLevel = level; Engine.LoadLevel(level); }
 		public static void Quit() { isQuitting = true; }
 	}
 
 	public static class Debug {
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void LogWarning(object message) { Console.WriteLine(message); }
-		public static void LogError(object message) { Console.WriteLine(message); }
 		public static void LogException(Exception e) { Console.WriteLine(e); }
 	}
 
@@ -124,12 +119,9 @@ namespace UnityEngine {
 		static Dictionary<string, object> values = new Dictionary<string, object>();
 		public static void SetInt(string key, int value) { values[key] = value; }
 		public static void SetString(string key, string value) { values[key] = value; }
-		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
-		public static bool HasKey(string key) { return values.ContainsKey(key); }
 		public static void DeleteKey(string key) { values.Remove(key); }
-		public static void Save() { }
 	}
 }

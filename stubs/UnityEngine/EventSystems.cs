@@ -16,6 +16,5 @@ namespace UnityEngine.EventSystems {
 		public GameObject currentSelectedGameObject { get { return selected; } }
 		public void SetSelectedGameObject(GameObject go) { selected = go; }
 		public bool IsPointerOverGameObject() { return pointerOverGameObject; }
-		public bool IsPointerOverGameObject(int pointerId) { return pointerOverGameObject; }
 	}
 }

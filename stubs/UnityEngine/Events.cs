@@ -6,29 +6,22 @@ namespace UnityEngine.Events {
 
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 	public abstract class UnityEventBase : ICloneable {
 		public object Clone() { UnityEventBase e = (UnityEventBase)MemberwiseClone(); e.Fresh(); return e; }
 		internal abstract void Fresh();
-		public abstract void RemoveAllListeners();
 	}
 
 	public class UnityEvent : UnityEventBase {
 		List<UnityAction> listeners = new List<UnityAction>();
 		internal override void Fresh() { listeners = new List<UnityAction>(); }
 		public void AddListener(UnityAction call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-		public override void RemoveAllListeners() { listeners.Clear(); }
 		public void Invoke() { Engine.Guard(() => { foreach (UnityAction a in listeners.ToArray()) a(); }); }
 	}
 
 	public class UnityEvent<T0> : UnityEventBase {
 		List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 		internal override void Fresh() { listeners = new List<UnityAction<T0>>(); }
-		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
-		public override void RemoveAllListeners() { listeners.Clear(); }
 		public void Invoke(T0 arg0) { Engine.Guard(() => { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0); }); }
 	}
 }

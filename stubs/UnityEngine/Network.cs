@@ -11,17 +11,17 @@ using System.Threading;
 
 namespace UnityEngine {
 
-	public enum NetworkConnectionError { NoError = 0, RSAPublicKeyMismatch = 21, InvalidPassword = 23, ConnectionFailed = 15, TooManyConnectedPlayers = 18, ConnectionBanned = 22, AlreadyConnectedToServer = 16, AlreadyConnectedToAnotherServer = -1, CreateSocketOrThreadFailure = -2, IncorrectParameters = -3, EmptyConnectTarget = -4, InternalDirectConnectFailed = -5, NATTargetNotConnected = 69, NATTargetConnectionLost = 71, NATPunchthroughFailed = 73 }
+	public enum NetworkConnectionError { NoError = 0, InvalidPassword = 23, ConnectionFailed = 15, TooManyConnectedPlayers = 18, AlreadyConnectedToServer = 16, CreateSocketOrThreadFailure = -2 }
 	public enum NetworkDisconnection { LostConnection = 20, Disconnected = 19 }
 	public enum NetworkPeerType { Disconnected, Server, Client, Connecting }
-	public enum RPCMode { Server = 0, Others = 1, OthersBuffered = 5, All = 2, AllBuffered = 6 }
+	public enum RPCMode { Server = 0, Others = 1, All = 2, AllBuffered = 6 }
 
 	[AttributeUsage(AttributeTargets.Method)]
 	public sealed class RPC : Attribute { }
 
 	public struct NetworkPlayer {
 		public string ipAddress, externalIP, guid;
-		public int port, externalPort, index;
+		public int port, index;
 		public static bool operator ==(NetworkPlayer a, NetworkPlayer b) { return a.index == b.index; }
 		public static bool operator !=(NetworkPlayer a, NetworkPlayer b) { return a.index != b.index; }
 		public override bool Equals(object o) { return o is NetworkPlayer p && p == this; }
@@ -32,7 +32,6 @@ namespace UnityEngine {
 	public struct NetworkViewID {
 		public int id;
 		public NetworkPlayer owner;
-		public bool isMine { get { return owner == Network.player; } }
 		public override string ToString() { return "AllocatedID: " + id; }
 	}
 
@@ -45,10 +44,8 @@ namespace UnityEngine {
 	public class NetworkView : Behaviour {
 		public NetworkViewID viewID;
 		public int group;
-		public bool isMine { get { return viewID.isMine; } }
 		public NetworkPlayer owner { get { return viewID.owner; } }
 		public void RPC(string name, RPCMode mode, params object[] args) { Network.RPC(this, name, mode, args); }
-		public void RPC(string name, NetworkPlayer target, params object[] args) { Network.RPC(this, name, target, args); }
 	}
 
 	public static class Network {
@@ -83,7 +80,6 @@ namespace UnityEngine {
 			return NetworkConnectionError.NoError;
 		}
 
-		public static NetworkConnectionError Connect(string ip, int remotePort) { return Connect(ip, remotePort, ""); }
 		public static NetworkConnectionError Connect(string ip, int remotePort, string password) {
 			if (peerType != NetworkPeerType.Disconnected) return NetworkConnectionError.AlreadyConnectedToServer;
 			peerType = NetworkPeerType.Connecting;
@@ -101,7 +97,6 @@ namespace UnityEngine {
 			Message("OnDisconnectedFromServer", NetworkDisconnection.Disconnected);
 			Close();
 		}
-		public static void Disconnect(int timeout) { Disconnect(); }
 
 		public static Object Instantiate(Object prefab, Vector3 position, Quaternion rotation, int group) {
 			object[] m = { "instantiate", ++lastViewID, player.index, (prefab as GameObject ?? ((Component)prefab).gameObject).name, group, position.x, position.y, position.z, rotation.x, rotation.y, rotation.z, rotation.w };
@@ -112,7 +107,6 @@ namespace UnityEngine {
 
 		public static void RemoveRPCs(NetworkPlayer player) { buffer.RemoveAll(b => b.sender == player); }
 		public static void RemoveRPCs(NetworkViewID viewID) { buffer.RemoveAll(b => (int)b.message[1] == viewID.id && (int)b.message[2] == viewID.owner.index); }
-		public static void RemoveRPCs(NetworkPlayer player, int group) { buffer.RemoveAll(b => b.sender == player && (string)b.message[0] == "instantiate" && (int)b.message[4] == group); }
 		public static void DestroyPlayerObjects(NetworkPlayer player) {
 			foreach (NetworkView v in Views().Where(v => v.owner == player)) Destroy(v.viewID);
 		}
@@ -121,17 +115,12 @@ namespace UnityEngine {
 			Send(m);
 			Object.Destroy(Find(m)?.gameObject);
 		}
-		public static void Destroy(GameObject go) { Destroy(go.GetComponent<NetworkView>().viewID); }
 
 		internal static void RPC(NetworkView view, string name, RPCMode mode, object[] args) {
 			object[] m = new object[] { "rpc", view.viewID.id, view.viewID.owner.index, name }.Concat(args).ToArray();
 			if (isServer && ((int)mode & 4) != 0) buffer.Add((player, m));
 			if (mode != RPCMode.Server || isClient) Send(m);
 			if (mode == RPCMode.All || mode == RPCMode.AllBuffered || (mode == RPCMode.Server && isServer)) Invoke(view, name, args);
-		}
-		internal static void RPC(NetworkView view, string name, NetworkPlayer target, object[] args) {
-			if (target == player) Invoke(view, name, args);
-			foreach (Peer p in peers.Where(p => p.player == target)) Write(p, new object[] { "rpc", view.viewID.id, view.viewID.owner.index, name }.Concat(args).ToArray());
 		}
 
 		internal static void Deliver() {

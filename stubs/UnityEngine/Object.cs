@@ -11,7 +11,6 @@ namespace UnityEngine {
 		public string name = "";
 		internal bool destroyed;
 
-		public static implicit operator bool(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
 		public static bool operator ==(Object a, Object b) {
 			bool an = ReferenceEquals(a, null) || a.destroyed, bn = ReferenceEquals(b, null) || b.destroyed;
 			if (an || bn) return an && bn;
@@ -24,7 +23,6 @@ namespace UnityEngine {
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent); }
-		public static Object Instantiate(Object original) { return Clone(original, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
 			Object o = Clone(original, null);
 			GameObject go = o as GameObject ?? (o as Component)?.gameObject;
@@ -80,15 +78,9 @@ namespace UnityEngine {
 			if (o is GameObject go) go.DestroyTree();
 			else if (o is Component c) c.gameObject.Detach(c);
 		}
-		public static void Destroy(Object o, float t) { Destroy(o); }
-		public static void DestroyImmediate(Object o) { Destroy(o); }
 		public static void DontDestroyOnLoad(Object o) {
 			GameObject go = o as GameObject ?? (o as Component)?.gameObject;
 			if (go != null) Engine.kept.Add(go.transform.root.gameObject);
-		}
-		public static T FindObjectOfType<T>() where T : Object {
-			foreach (GameObject r in Engine.roots.ToList()) { T t = r.GetComponentInChildren<T>(); if (t != null) return t; }
-			return null;
 		}
 	}
 
@@ -103,7 +95,6 @@ namespace UnityEngine {
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
-		public GameObject(string name, params Type[] types) : this(name, true) { foreach (Type t in types) AddComponent(t); }
 		internal GameObject(string name, bool root) {
 			this.name = name;
 			transform = (Transform)Attach(new Transform());
@@ -124,11 +115,9 @@ namespace UnityEngine {
 			if (awake) Engine.Call(c, "OnDestroy");
 		}
 
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return selfActive; } }
 		public bool GetActive() { return selfActive; }
 		public bool activeInHierarchy { get { return selfActive && !destroyed && (transform.parent == null ? !prefab : transform.parent.gameObject.activeInHierarchy); } }
-		public bool isStatic;
 
 		public void SetActive(bool value) {
 			if (selfActive == value) return;
@@ -168,7 +157,6 @@ namespace UnityEngine {
 		}
 		public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
 		public Component GetComponent(Type type) { return components.FirstOrDefault(type.IsInstanceOfType); }
-		public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type); }
 		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
 		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
@@ -181,7 +169,6 @@ namespace UnityEngine {
 			return all.ToArray();
 		}
 
-		public void SendMessage(string method) { SendMessage(method, null); }
 		public void SendMessage(string method, object value) {
 			foreach (Component c in components.ToList()) if (c is MonoBehaviour) Engine.Call(c, method, value);
 		}
@@ -203,16 +190,11 @@ namespace UnityEngine {
 	public class Component : Object {
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 		public new string name { get { return gameObject.name; } set { gameObject.name = value; } }
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string method) { gameObject.SendMessage(method); }
-		public void SendMessage(string method, object value) { gameObject.SendMessage(method, value); }
 	}
 
 	public class Transform : Component, IEnumerable {
@@ -231,8 +213,6 @@ namespace UnityEngine {
 		}
 		public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
 		public Vector3 lossyScale { get { Vector3 s = parentT == null ? Vector3.one : parentT.lossyScale; return new Vector3(s.x * localScale.x, s.y * localScale.y, s.z * localScale.z); } }
-		public Vector3 eulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return eulerAngles; } set { eulerAngles = value; } }
 
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays) {
@@ -253,14 +233,11 @@ namespace UnityEngine {
 			localPosition = old.localPosition; localScale = old.localScale; localRotation = old.localRotation;
 		}
 		public Transform GetChild(int index) { return children[index]; }
-		public int GetSiblingIndex() { return parentT == null ? 0 : parentT.children.IndexOf(this); }
 		public void SetSiblingIndex(int index) {
 			if (parentT == null) return;
 			parentT.children.Remove(this);
 			parentT.children.Insert(Math.Max(0, Math.Min(index, parentT.children.Count)), this);
 		}
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public Transform Find(string path) { return FindPath(path.Split('/'), 0); }
 		public Transform FindChild(string path) { return Find(path); }
 		internal Transform FindPath(string[] parts, int i) {
@@ -268,12 +245,7 @@ namespace UnityEngine {
 			foreach (Transform c in children) if (c.name == parts[i]) { Transform t = c.FindPath(parts, i + 1); if (t != null) return t; }
 			return null;
 		}
-		public bool IsChildOf(Transform p) { return this == p || (parentT != null && parentT.IsChildOf(p)); }
-		public void Translate(Vector3 v) { localPosition += v; }
-		public void Rotate(Vector3 euler) { eulerAngles = eulerAngles + euler; }
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
-		public void DetachChildren() { foreach (Transform c in children.ToList()) c.SetParent(null); }
 	}
 
 	public class Behaviour : Component {
@@ -302,8 +274,6 @@ namespace UnityEngine {
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public class WaitForEndOfFrame : YieldInstruction { }
-
 	public class MonoBehaviour : Behaviour {
 		public Coroutine StartCoroutine(IEnumerator routine) {
 			Coroutine c = new Coroutine { routine = routine, owner = this };
@@ -311,17 +281,9 @@ namespace UnityEngine {
 			Engine.Step(c);
 			return c;
 		}
-		public Coroutine StartCoroutine(string method) { return StartCoroutine((IEnumerator)Engine.Call(this, method)); }
-		public void StopCoroutine(Coroutine c) { Engine.coroutines.Remove(c); }
-		public void StopCoroutine(IEnumerator routine) { Engine.coroutines.RemoveAll(c => c.routine == routine); }
-		public void StopAllCoroutines() { Engine.coroutines.RemoveAll(c => c.owner == this); }
-		public void Invoke(string method, float time) { InvokeRepeating(method, time, -1); }
 		public void InvokeRepeating(string method, float time, float repeatRate) {
 			Engine.invokes.Add(new Engine.Invocation { owner = this, method = method, at = Time.time + time, repeat = repeatRate });
 		}
-		public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
 		public void CancelInvoke(string method) { Engine.invokes.RemoveAll(i => i.owner == this && i.method == method); }
-		public bool IsInvoking(string method) { return Engine.invokes.Any(i => i.owner == this && i.method == method); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

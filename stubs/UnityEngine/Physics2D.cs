@@ -1,4 +1,4 @@
-// Stand-in for Unity's 2D physics: box and polygon colliders on active scene objects, and Raycast/Linecast queries that return the colliders met, nearest first.
+// Stand-in for Unity's 2D physics: box and polygon colliders on active scene objects, and Raycast/LinecastAll queries that return the colliders met, nearest first.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,7 +6,6 @@ using System.Linq;
 namespace UnityEngine {
 
 	public class Collider2D : Behaviour {
-		public bool isTrigger;
 		public Vector2 offset;
 		internal virtual Vector2[] Corners() { return new Vector2[0]; }
 	}
@@ -23,21 +22,14 @@ namespace UnityEngine {
 
 	public struct RaycastHit2D {
 		public Collider2D collider;
-		public Vector2 point, normal;
+		public Vector2 point;
 		public float distance, fraction;
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
 		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 
 	public static class Physics2D {
-		public const int DefaultRaycastLayers = ~(1 << 2);
-
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) { return Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers); }
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) { return Raycast(origin, direction, distance, DefaultRaycastLayers); }
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) { return Cast(origin, direction.normalized, distance, layerMask).FirstOrDefault(); }
-		public static RaycastHit2D Linecast(Vector2 start, Vector2 end) { return Linecast(start, end, DefaultRaycastLayers); }
-		public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask) { return LinecastAll(start, end, layerMask).FirstOrDefault(); }
-		public static RaycastHit2D[] LinecastAll(Vector2 start, Vector2 end) { return LinecastAll(start, end, DefaultRaycastLayers); }
 		public static RaycastHit2D[] LinecastAll(Vector2 start, Vector2 end, int layerMask) { return Cast(start, (end - start).normalized, (end - start).magnitude, layerMask).ToArray(); }
 
 		static IEnumerable<RaycastHit2D> Cast(Vector2 origin, Vector2 direction, float length, int layerMask) {

@@ -1,10 +1,8 @@
 // Stand-in for Unity's cameras, screen, canvas, rect transforms, renderers, sprites, materials, assets and audio: plain holders with simple orthographic maths.
 using System;
-using System.Linq;
 
 namespace UnityEngine {
 
-	public class UnityException : Exception { public UnityException() { } public UnityException(string message) : base(message) { } }
 	public class MissingReferenceException : Exception { public MissingReferenceException() { } public MissingReferenceException(string message) : base(message) { } }
 
 	public static class Screen {
@@ -34,29 +32,8 @@ namespace UnityEngine {
 		public bool Contains(Vector3 p) { Vector3 a = min, b = max; return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z; }
 	}
 
-	public struct LayerMask {
-		public int value;
-		public static implicit operator int(LayerMask m) { return m.value; }
-		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
-	}
-
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
 	public class Camera : Behaviour {
 		public float orthographicSize = 5;
-		public bool orthographic = true;
-		public Color backgroundColor = Color.black;
-		public int cullingMask = -1;
-		public float depth;
-		public static Camera main {
-			get {
-				foreach (GameObject r in Engine.roots.ToList()) { Camera c = r.GetComponentsInChildren<Camera>().FirstOrDefault(x => x.tag == "MainCamera"); if (c != null) return c; }
-				return null;
-			}
-		}
-		public int pixelWidth { get { return Screen.width; } }
-		public int pixelHeight { get { return Screen.height; } }
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public Vector3 ViewportToWorldPoint(Vector3 v) {
 			Vector3 p = transform.position;
@@ -75,10 +52,6 @@ namespace UnityEngine {
 	public class Canvas : Behaviour {
 		public string sortingLayerName = "Default";
 		public int sortingLayerID;
-		public int sortingOrder;
-		public RenderMode renderMode;
-		public Camera worldCamera;
-		public static void ForceUpdateCanvases() { }
 	}
 
 	public class RectTransform : Transform {
@@ -95,33 +68,18 @@ namespace UnityEngine {
 		}
 	}
 
-	public class Texture : Object { public int width, height; }
-	public class Texture2D : Texture { }
-
 	public class Sprite : Object {
 		public Bounds bounds = new Bounds(Vector3.zero, Vector3.one);
-		public Rect rect = new Rect(0, 0, 100, 100);
-		public float pixelsPerUnit = 100;
-		public Texture2D texture;
 	}
 
-	public class Material : Object {
-		public Color color = Color.white;
-		public Texture mainTexture;
-		public Material() { }
-		public Material(Material source) { name = source.name; color = source.color; mainTexture = source.mainTexture; }
-	}
+	public class Material : Object { }
 
 	public class Renderer : Component {
-		public bool enabled = true;
-		public Material material, sharedMaterial;
-		public string sortingLayerName = "Default";
-		public int sortingLayerID, sortingOrder;
+		public int sortingOrder;
 		internal virtual Vector3 unitSize { get { return Vector3.one; } }
 		public Bounds bounds {
 			get { Vector3 u = unitSize, s = transform.lossyScale; return new Bounds(transform.position, new Vector3(Math.Abs(u.x * s.x), Math.Abs(u.y * s.y), Math.Abs(u.z * s.z))); }
 		}
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class SpriteRenderer : Renderer {
@@ -133,20 +91,11 @@ namespace UnityEngine {
 
 	public class TextAsset : Object {
 		public string text = "";
-		public TextAsset() { }
-		public TextAsset(string text) { this.text = text; }
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
 	}
 
-	public class AudioClip : Object { public float length; }
+	public class AudioClip : Object { }
 
 	public class AudioSource : Behaviour {
-		public AudioClip clip;
-		public float volume = 1;
-		public bool mute, loop, isPlaying;
-		public void Play() { isPlaying = clip != null; }
-		public void Stop() { isPlaying = false; }
 		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 }
