@@ -82,7 +82,6 @@ public static class Program {
 				Console.WriteLine("No input field " + parts[0]);
 			} else {
 				field.text = parts.Length > 1 ? parts[1] : string.Empty;
-				field.onEndEdit.Invoke(field.text);
 			}
 		} else if (line == "show") {
 			foreach (GameObject root in Engine.Roots) {

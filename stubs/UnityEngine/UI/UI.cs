@@ -29,23 +29,11 @@ namespace UnityEngine.UI {
 	}
 
 	public class InputField : Selectable {
-		public class SubmitEvent : UnityEvent<string> { }
-		public class OnChangeEvent : UnityEvent<string> { }
-		public SubmitEvent onEndEdit = new SubmitEvent();
-		public OnChangeEvent onValueChanged = new OnChangeEvent();
-		public Text textComponent;
 		string content = "";
-		public bool isFocused { get; private set; }
-		public string text {
-			get { return content; }
-			set { value = value ?? ""; if (content == value) return; content = value; if (textComponent != null) textComponent.text = value; onValueChanged.Invoke(value); }
-		}
-		public void ActivateInputField() { isFocused = true; Select(); }
+		public string text { get { return content; } set { content = value ?? ""; } }
+		public void ActivateInputField() { Select(); }
 		public void DeactivateInputField() {
-			if (!isFocused) return;
-			isFocused = false;
 			if (EventSystem.current.currentSelectedGameObject == gameObject) EventSystem.current.SetSelectedGameObject(null);
-			onEndEdit.Invoke(content);
 		}
 		public void MoveTextEnd(bool shift) { }
 	}
