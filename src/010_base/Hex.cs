@@ -55,8 +55,11 @@ public class Hex : AbstractFact {
         locationsByID = new Dictionary<int, Location>();
         ww2t.map.RegisterTerrain(this, terrain_);
         hexSides = new List<HexSide>();
+        hexSidesByDirection = new Dictionary<Direction, HexSide>();
         foreach (Direction direction in Map.ALL_DIRECTIONS) {
-            hexSides.Add(new HexSide(this, direction, terrain_));
+            HexSide hexSide = new HexSide(this, direction, terrain_);
+            hexSides.Add(hexSide);
+            hexSidesByDirection.Add(direction, hexSide);
         }
         AddLocation(Location.TYPE_CENTER, level_, height_, terrain_);
     }
@@ -196,11 +199,11 @@ public class Hex : AbstractFact {
     }
 
     public Terrain2D GetTerrain(string locationType) {
-        return locationsByType[locationType][0].terrain;
+        return GetLocationByType(locationType).terrain;
     }
 
     public Terrain2D GetTerrain() {
-        return locationsByType[Location.TYPE_CENTER][0].terrain;
+        return GetLocationByType(Location.TYPE_CENTER).terrain;
     }
 
     public bool ContainsLocation(string locationType) {
@@ -222,7 +225,7 @@ public class Hex : AbstractFact {
     private Location GetLocationByType(string locationType) {
         Location l = null;
         if (locationsByType.ContainsKey(locationType) && locationsByType[locationType].Count > 0) {
-            l = locationsByType[locationType][0];
+            foreach (Location first in locationsByType[locationType].Values) { l = first; break; }
         }
         return l;
     }
