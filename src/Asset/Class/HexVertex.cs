@@ -43,7 +43,7 @@ public class HexVertex
 
         if (v1 == VertexDirection.NorthWest)
         {
-            if (difference == HexCubeCoord.NORTH)
+            if (difference.Equals(HexCubeCoord.NORTH))
             {
                 vertexOpposite = VertexDirection.SouthWest;
             }
@@ -55,7 +55,7 @@ public class HexVertex
         }
         else if (v1 == VertexDirection.NorthEast)
         {
-            if (difference == HexCubeCoord.NORTH_EAST)
+            if (difference.Equals(HexCubeCoord.NORTH_EAST))
             {
                 vertexOpposite = VertexDirection.West;
             }
@@ -66,7 +66,7 @@ public class HexVertex
         }
         else if (v1 == VertexDirection.East)
         {
-            if (difference == HexCubeCoord.SOUTH_EAST)
+            if (difference.Equals(HexCubeCoord.SOUTH_EAST))
             {
                 vertexOpposite = VertexDirection.NorthWest;
             }
@@ -77,7 +77,7 @@ public class HexVertex
         }
         else if (v1 == VertexDirection.SouthEast)
         {
-            if (difference == HexCubeCoord.SOUTH)
+            if (difference.Equals(HexCubeCoord.SOUTH))
             {
                 vertexOpposite = VertexDirection.NorthEast;
             }
@@ -88,7 +88,7 @@ public class HexVertex
         }
         else if (v1 == VertexDirection.SouthWest)
         {
-            if (difference == HexCubeCoord.SOUTH_WEST)
+            if (difference.Equals(HexCubeCoord.SOUTH_WEST))
             {
                 vertexOpposite = VertexDirection.East;
             }
@@ -99,7 +99,7 @@ public class HexVertex
         }
         else if (v1 == VertexDirection.West)
         {
-            if (difference == HexCubeCoord.NORTH_WEST)
+            if (difference.Equals(HexCubeCoord.NORTH_WEST))
             {
                 vertexOpposite = VertexDirection.SouthEast;
             }
