@@ -200,6 +200,7 @@ public class CloseCombatRule : AbstractPhaseRule
                         else
                         {
                             attackerUnitsToBeKilled.Add(uCrG); // not CRable => click!
+                            uCrG.KillInAction();
                         }
                     }
                 }
@@ -237,6 +238,7 @@ public class CloseCombatRule : AbstractPhaseRule
                         else
                         {
                             defenderUnitsToBeKilled2.Add(uCrG); // not CRable => click!
+                            uCrG.KillInAction();
                         }
                     }
                 }
@@ -476,7 +478,7 @@ public class CloseCombatRule : AbstractPhaseRule
                         if (diceRoll.result[0] == 1)
                         {
                             vM.Log("Original colored dr of 1 may result in SW elimination");
-                            foreach (Unit uCR in unitsToBeKilled)
+                            foreach (Unit uCR in new Unit[] { u })
                             {
                                 if (uCR.Is(typeof(Infantry)))
                                 {
