@@ -285,7 +285,7 @@ public class RoutRule : AbstractPhaseRule {
 					}
 				}
 
-				if (range > 0) {
+				if (range > 0 && unit.hex.DistanceFrom(infantry.hex) <= range) {
 					canDo = true;
 					break;
 				}
@@ -395,7 +395,15 @@ public class RoutRule : AbstractPhaseRule {
 			List<Location> path = new List<Location>();
 			float mf = GetMFOfShortestPathAndAddToPath(originLocationRout, l, path);
 
-			if (mf <= lowestMF) {
+			if (path.Count > 0 && mf <= lowestMF) {
+				if (mf < lowestMF) {
+					foreach (Location t in targetLocations) {
+						t.hex.isTarget = false;
+						t.hex.RefreshRoutTarget();
+					}
+					targetLocations.Clear();
+					paths.Clear();
+				}
 				l.hex.isTarget = true;
 				targetLocations.Add(l);
 				paths.Add(l.id, path);
@@ -498,7 +506,7 @@ public class RoutRule : AbstractPhaseRule {
 
 		}
 
-		if (current != null) {
+		if (current != null && current.Equals(goal)) {
 			totalCost = cost_so_far[current];
 
 			// record the path
