@@ -699,7 +699,7 @@ public class Scenario : AbstractFact {
 		if (eventQueue == null) {
 			eventQueue = new List<WW2TEvent>();
 		}
-		eventQueue.Insert(eventQueue.IndexOf(afterEvent), e);
+		eventQueue.Insert(eventQueue.IndexOf(afterEvent) + 1, e);
 		ww2t.Add (e);
 	}
 	public void QueueEventFirst (WW2TEvent e) {
