@@ -37,9 +37,9 @@ public class SelectionContainer
 		this.hexSides.Clear();
 		this.hexVertices.Clear();
 		this.setupAreas.Clear();
-		this.playerCountersByOwner.Clear();
-		this.unitsByOwner.Clear();
-		this.supportWeaponsByOwner.Clear();
+		foreach(List<PlayerCounter> list in this.playerCountersByOwner.Values){ list.Clear(); }
+		foreach(List<Unit> list in this.unitsByOwner.Values){ list.Clear(); }
+		foreach(List<SupportWeapon> list in this.supportWeaponsByOwner.Values){ list.Clear(); }
 	}
 }
 
@@ -262,7 +262,7 @@ public class Game : MonoBehaviour {
 			}
 			catch (FileNotFoundException e){
 				DefNull(e);
-				this.vM.Log("Couldn't find config file", Game.LOG_TYPE_ERROR);
+				Debug.Log("Couldn't find config file");
 			}
 		}
 	}
