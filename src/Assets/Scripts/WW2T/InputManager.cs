@@ -63,7 +63,7 @@ public class GameInput : MonoBehaviour {
 	private void Update() {
 		for (int i = 0; i < 2; i++) {
 			bool down = Input.GetMouseButton(i);
-			wasTouchDown[i] = down && !isTouchDown[i] ? false : down;
+			wasTouchDown[i] = down;
 			isTouchDown[i] = Input.GetMouseButtonDown(i);
 			touchPositionDelta[i] = Input.mousePosition - touchPosition[i];
 			touchPosition[i] = Input.mousePosition;
