@@ -448,8 +448,9 @@ public class FireAttackResolution {
 			if (iftResult.result == InfantryFireTableResult.KIA) {
 				SortedList<int, int> rndGroups = ww2t.dice.RandomSelection (affectedUnits.Count);
 				int currentKey = 0;
+				int eliminatedBefore = unitsEliminated;
 				foreach (KeyValuePair<int, int> rndValues in rndGroups) {
-					if(unitsEliminated >= iftResult.number && rndValues.Key < currentKey){
+					if(unitsEliminated - eliminatedBefore >= iftResult.number && rndValues.Key < currentKey){
 						break;
 					}
 					currentKey = rndValues.Key;
@@ -474,11 +475,13 @@ public class FireAttackResolution {
 				SortedList<int, int> rndGroups = ww2t.dice.RandomSelection (affectedUnits.Count);
 				int currentKey = 0;
 				List<Unit> resultingUnits = new List<Unit> ();
+				int casualties = 0;
 				foreach (KeyValuePair<int, int> rndValues in rndGroups) {
-					if(unitsReduced >= 1 && rndValues.Key < currentKey){
+					if(casualties >= 1 && rndValues.Key < currentKey){
 						break;
 					}
 					currentKey = rndValues.Key;
+					casualties++;
 					if (affectedUnits [rndValues.Value].Is (typeof(SMC))) {
 						SMC s = (SMC)affectedUnits [rndValues.Value];
 						s.Wound ();
