@@ -252,8 +252,8 @@ public class DashRule : AbstractPhaseRule
 		// defender in target location?
 		if (canDo)
 		{
-			defenderUnits = dashTargetLocation.GetUnits(ww2t.scenario.defender);
-			foreach (Unit unit in defenderUnits)
+			List<Unit> targetDefenderUnits = dashTargetLocation.GetUnits(ww2t.scenario.defender);
+			foreach (Unit unit in targetDefenderUnits)
 			{
 				if (!unit.IsConcealed())
 				{
