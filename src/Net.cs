@@ -20,7 +20,7 @@ public class Net : Photon.PunBehaviour
 
 	public bool isConnectedToOtherPlayer = false;
 	public bool isOnline = false;
-	string password;
+	public string password;
 	public string photonRoomID;
 	public bool isHost = false;
 
@@ -250,7 +250,7 @@ public class Net : Photon.PunBehaviour
 				game.vM.Log("Client with IP " + player.ipAddress + " disconnected");
 				if(Network.isClient)
 				{
-					StartReceivingIP(string.Empty);
+					StartReceivingIP(password);
 				}
 				else
 				{

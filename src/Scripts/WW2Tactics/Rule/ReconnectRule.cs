@@ -60,7 +60,7 @@ public class ReconnectRule: AbstractRule {
                 if(ww2t.scenarioPlayer.masterOrClientChoice == ScenarioPlayer.MULTIPLAYER_ROLE_MASTER) {
                     ww2t.game.net.StartBroadcastingIP();
                 } else {
-                    ww2t.game.net.StartReceivingIP(string.Empty);
+                    ww2t.game.net.StartReceivingIP(ww2t.game.net.password);
                 }
             } else {
                 ww2t.game.net.ConnectToPhoton(ww2t.game.net.photonRoomID, (ww2t.scenarioPlayer.masterOrClientChoice == ScenarioPlayer.MULTIPLAYER_ROLE_MASTER));
