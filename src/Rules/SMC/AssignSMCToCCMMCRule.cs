@@ -106,11 +106,11 @@ public class AssignSMCToCCMMCRule : AbstractPhaseRule
                 mmc = (MMC)ww2t.GetCounterByID(mmcID);
                 if (smc == null || mmc == null ||
                     (actor == ww2t.scenario.attacker && 
-                        !ccA.attackerUnits.Contains(smc) &&
-                        !ccA.defenderUnits.Contains(smc)) ||
+                        ((!ccA.attackerUnits.Contains(smc) && !ccA.defenderUnits.Contains(smc)) ||
+                         (!ccA.attackerUnits.Contains(mmc) && !ccA.defenderUnits.Contains(mmc)))) ||
                     (actor == ww2t.scenario.defender &&
-                        !ccA.attackerUnits.Contains(mmc) &&
-                        !ccA.defenderUnits.Contains(mmc)))
+                        ((!ccA.attackerUnits.Contains(smc) && !ccA.defenderUnits.Contains(smc)) ||
+                         (!ccA.attackerUnits.Contains(mmc) && !ccA.defenderUnits.Contains(mmc)))))
                 {
                     // 12.2
                     tooltip = Tooltip.TOOLTIP_CLOSE_COMBAT_UNIT_NOT_PART_OF_CC;
