@@ -76,13 +76,15 @@ public class FireGroup {
     public void SetupFromIDs(FireAttack fireAttack){
         bool canDo = true;
         string tooltip = string.Empty;
-        foreach(int mmcID in unitIDs.ToArray()) {
+        int[] savedUnitIDs = unitIDs.ToArray(), savedLeaderIDs = leaderIDs.ToArray(), savedSWIDs = swIDs.ToArray();
+        unitIDs.Clear(); leaderIDs.Clear(); swIDs.Clear();
+        foreach(int mmcID in savedUnitIDs) {
             AddUnit(ww2t.scenario.GetUnitKIAOrNotByID(mmcID), ref canDo, ref tooltip, fireAttack);
         }
-        foreach(int leaderID in leaderIDs.ToArray()) {
+        foreach(int leaderID in savedLeaderIDs) {
             AddUnit(ww2t.scenario.GetUnitKIAOrNotByID(leaderID), ref canDo, ref tooltip, fireAttack);
         }
-        foreach(int swID in swIDs.ToArray()) {
+        foreach(int swID in savedSWIDs) {
             AddSupportWeapon((SupportWeapon)ww2t.scenario.GetCounterByID(swID), ref canDo, ref tooltip, fireAttack);
         }
     }
