@@ -85,6 +85,12 @@ public class WithdrawFromMeleeRule : AbstractPhaseRule
                     canDo = false;
                     break;
                 }
+                if (ccA != null && ccA != ww2t.scenario.GetCloseCombatAttack(loc))
+                { // selected units belong to different CC attacks
+                    tooltip = Tooltip.TOOLTIP_CLOSE_COMBAT_NOT_A_CC_LOCATION;
+                    canDo = false;
+                    break;
+                }
                 // get the CCA in Location
                 ccA = ww2t.scenario.GetCloseCombatAttack(loc);
                 if (((WW2TDeclareCCAttacksEvent)ww2tEvent).locationID != WW2TDeclareCCAttacksEvent.NO_LOCATION_SET
