@@ -108,7 +108,7 @@ public class Unit : PlayerCounter {
 
         locationsPassed.Add(location.id);
         if(!differentLocationsPassed.Contains(targetLocation.id) && targetLocation.id != locationsPassed[0]) {
-            differentLocationsPassed.Add(location.id);
+            differentLocationsPassed.Add(targetLocation.id);
         }
 
         hasMoved = true;
@@ -366,7 +366,7 @@ public class Unit : PlayerCounter {
         
         Report(ReportEvent.PTC_ID, result.originalDR, result.finalDR);
         
-        if(dr.sum > GetMorale()) {
+        if(result.finalDR > GetMorale()) {
             Pin();
             if(!isBroken) result.result = PinTaskCheckResult.PINNED;
         } else {
