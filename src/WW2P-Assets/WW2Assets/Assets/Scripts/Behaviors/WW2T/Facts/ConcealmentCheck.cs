@@ -25,9 +25,10 @@ public class ConcealmentCheck
             {
                 if (!u.isAssaulting || (u.isAssaulting && u.location.hex.IsOpenGroundForMovement()))
                 {
+                    bool unitLosMustBeUnobstructed = losMustBeUnobstructed;
                     if (u.isAssaulting)
                     {
-                        losMustBeUnobstructed = true;
+                        unitLosMustBeUnobstructed = true;
                     }
                     List<Unit> unitsInLosOfThis = new List<Unit>();
                     unitsInLOSOfConcealedEnemyUnits.Add(u, unitsInLosOfThis);
@@ -39,7 +40,7 @@ public class ConcealmentCheck
                             {
                                 if (!limitTo16Hexes || (limitTo16Hexes && u.hex.DistanceFrom(l.unit.hex) <= 16))
                                 {
-                                    if (!losMustBeUnobstructed || (losMustBeUnobstructed && !l.isLOSWithHindrance))
+                                    if (!unitLosMustBeUnobstructed || (unitLosMustBeUnobstructed && !l.isLOSWithHindrance))
                                     {
                                         if (l.unit.IsConcealed())
                                         {
