@@ -53,7 +53,7 @@ public class DRM
         }
         else
         {
-            modifiers.Add(modifier.name, modifier);
+            modifiers.Add(modifier.name, new DRModifier(-modifier.value, modifier.name));
         }
         result -= modifier.value;
     }
