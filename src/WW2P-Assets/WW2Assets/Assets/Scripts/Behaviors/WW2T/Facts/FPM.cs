@@ -22,7 +22,21 @@ public class FPM
     {
         if (modifiers.ContainsKey(modifier.name))
         {
-            result /= modifiers[modifier.name].value;
+            if (modifiers[modifier.name].value != 0)
+            {
+                result /= modifiers[modifier.name].value;
+            }
+            else
+            {
+                result = 1;
+                foreach (KeyValuePair<string, FPModifier> kvp in modifiers)
+                {
+                    if (kvp.Key != modifier.name)
+                    {
+                        result *= kvp.Value.value;
+                    }
+                }
+            }
             modifiers[modifier.name] = modifier;
         }
         else
