@@ -57,6 +57,7 @@ public class SelfRallyRule : AbstractPhaseRule
             foreach (Unit unit in ww2t.selection.GetUnits(actor, actor)) {
                 // use last selected Unit
                 unitToSelfRally = unit;
+                selfRallyDRM = 1;
 
                 if (unitToSelfRally.isDesperationMorale) {
                     selfRallyDRM += 4;
@@ -169,7 +170,7 @@ public class SelfRallyRule : AbstractPhaseRule
             if (unitToSelfRally != null) {
                 ww2t.scenario.infantriesAttemptedRally.Add (unitToSelfRally.id);
 
-                if (unitToSelfRally.Is (typeof(MMC))) {
+                if (isFieldPromotion && unitToSelfRally.Is (typeof(MMC))) {
                     ww2t.scenario.attackerFieldPromotionMMC = unitToSelfRally.id;
                 }
             }
