@@ -85,13 +85,13 @@ public class SwitchCCAttackModeRule : AbstractPhaseRule
      
                 bool isValidRowIx = true;
                 if (actor == ww2t.scenario.attacker) {
-                    // +1 for the empty one for the unselect (no unit)
-                    if (rowIx >= ccA.attackerGroupsOfAttacker.Count + 1) {
+                    // the empty row (no unit) has no attack mode
+                    if (rowIx < 0 || rowIx >= ccA.attackerGroupsOfAttacker.Count) {
                         isValidRowIx = false;
                     }
                 } else if (actor == ww2t.scenario.defender) {
-                    // +1 for the empty one for the unselect (no unit)
-                    if (rowIx >= ccA.defenderGroupsOfDefender.Count + 1) {
+                    // the empty row (no unit) has no attack mode
+                    if (rowIx < 0 || rowIx >= ccA.defenderGroupsOfDefender.Count) {
                         isValidRowIx = false;
                     }
                 }
