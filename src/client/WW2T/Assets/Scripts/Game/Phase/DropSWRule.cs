@@ -107,6 +107,12 @@ public class DropSWRule : AbstractPhaseRule
 			}
 		}
 
+		if (canDo && droppedSupportWeapon == null)
+		{
+			tooltip = Tooltip.TOOLTIP_DROP_SW_SELECT_A_SW_AND_ITS_POSSESSING_UNIT;
+			canDo = false;
+		}
+
 		if (canDo && droppedSupportWeapon != null && droppedSupportWeapon.owner != actor)
 		{
 			tooltip = Tooltip.TOOLTIP_DROP_SW_SELECT_ATTACKER_UNIT;
