@@ -63,7 +63,8 @@ public class CloseCombatTests {
 		Do("SelectLocation True False True 57", "AssignUnitToCCGroup True True True 1 2");
 		Do("AssignUnitToCCGroup True True True 1 20", "SwitchCCAttackMode True True True 1");
 		Assert.Contains("Group #1 #20 vs #2,#4 odds 1-2 DRM -1 not attacking", Inspector());
-		Do("SwitchCCAttackMode True True True 1");
+		Do("SwitchCCAttackMode True True True 1", "SwitchCCAttackMode True True True 2");
+		Assert.EndsWith(Tooltip.TOOLTIP_CLOSE_COMBAT_ROW_NOT_EXISTS + "\n", Program.Log());
 		Assert.Equal(new[] { "German CC attacks in Loc #57", "Group #0  vs  odds >10-1 DRM -1 not attacking", "Group #1 #20 vs #2,#4 odds 1-2 DRM -1 attacking", "Russian CC attacks in Loc #57", "Group #0 #2,#4 vs #20 odds 1-1 DRM 0 attacking" }, Inspector());
 		Do("click Commit\\nClose Combat", "SwitchPlayer True False True", "SelectLocation True False True 57", "click Commit\\nClose Combat");
 		Assert.Contains("Group #1 originalDR", Program.Log());

@@ -157,7 +157,9 @@ public class MovementFireTests {
 	[Fact]
 	public void DropSWPlaceSmokePlaceDCAndSearchAreMovementPhaseActions() {
 		Play(Scenario.PHASE_NAME_MOVEMENT);
-		string log = As("SelectCounter True True True 16", "SelectCounter True True True 17", "DropSW True True True");
+		string log = As("SelectCounter True True True 17", "DropSW True True True");
+		Assert.EndsWith(Tooltip.TOOLTIP_DROP_SW_SELECT_A_SW_AND_ITS_POSSESSING_UNIT + "\n", log);
+		log = As("SelectCounter True True True 16", "DropSW True True True");
 		Assert.Contains("SW #17 is no longer in possession of Infantry #16", log);
 		Assert.False(Counter<SupportWeapon>(17).isPossessed);
 		Seed(d => d.Roll(1).sum == 1);
@@ -368,5 +370,19 @@ public class MovementFireTests {
 		MoraleCheckResult casualty = Counter<Squad>(14).MoraleCheck(new DiceRoll(new List<int> { 6, 6 }, 12), -3);
 		Assert.Equal(MoraleCheckResult.CR_BROKEN, casualty.result);
 		Assert.True(casualty.resultingUnitOfCR.isBroken);
+		Seed(d => d.Roll(2).sum == 6);
+		Assert.Equal(PinTaskCheckResult.PINNED, Counter<Squad>(16).PinTaskCheck(2).result);
+	}
+
+	[Fact]
+	public void ACasualtyReductionResultStrikesOneUnitOnlyEvenWhenItWoundsALeader() {
+		Play(null);
+		Seed(d => d.Roll(1).sum > d.Roll(1).sum);
+		Leader leader = Counter<Leader>(13);
+		Squad squad = Counter<Squad>(11);
+		FireAttackResolution resolution = new FireAttackResolution(game.ww2t, new InfantryFireTableResult { result = InfantryFireTableResult.CR, number = -12 }, new List<Unit> { leader, squad });
+		Assert.True(leader.isWounded || !leader.IsInPlay());
+		Assert.True(squad.IsInPlay());
+		Assert.Equal(0, resolution.unitsReduced);
 	}
 }
