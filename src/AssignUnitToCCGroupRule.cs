@@ -109,7 +109,7 @@ public class AssignUnitToCCGroupRule : AbstractPhaseRule
                 {
                     if (!ccA.attackerSMCLocked || !ccA.defenderSMCLocked)
                     {
-                        tooltip = Tooltip.TOOLTIP_CLOSE_COMBAT_CANT_CHANCE_BEFORE_SMC_LOCKED;       
+                        tooltip = Tooltip.TOOLTIP_CLOSE_COMBAT_CANT_CHANGE_BEFORE_SMC_LOCKED;       
                         canDo = false;
                     }
                 }

@@ -36,7 +36,7 @@ public class ConsoleInputNew : MonoBehaviour, InputInterface {
 		}//end if stmt
 	}
 	private void SetFieldToCacheLine(){
-		this.inputField.text = this.iM.ww2t.GetCommandLineFromeCache();
+		this.inputField.text = this.iM.ww2t.GetCommandLineFromCache();
 		this.inputField.ActivateInputField();
 		this.inputField.MoveTextEnd(false);
 	}

@@ -142,7 +142,7 @@ public class DisassembleSWRule : AbstractPhaseRule
 			
 			if (canDo && !infantry.supportWeapons.Contains(sw))
 			{
-				tooltip = Tooltip.TOOLTIP_DISASSEMBLE_POSESSION;
+				tooltip = Tooltip.TOOLTIP_DISASSEMBLE_POSSESSION;
 				canDo = false;					
 			}
 

@@ -374,13 +374,13 @@ public class Location : AbstractFact
 
     public float GetInherentTerrainHindranceStrength(bool doFactoryBuildingRulesApply, bool isOriginLocation, bool isTargetLocation)
     {
-        float strenght = 0.0f;
+        float strength = 0.0f;
         if (!isOriginLocation && !isTargetLocation && terrain.IsHindrance(ww2t, doFactoryBuildingRulesApply, false))
         {
-            strenght = 1.0f;
+            strength = 1.0f;
         }
 
-        return strenght;
+        return strength;
     }
 
     public float GetInherentTerrainHindranceLevel(bool doFactoryBuildingRulesApply)

@@ -68,7 +68,7 @@ public class Match : AbstractFact
 			}
 			else
 			{
-				scenarioMD5 = Game.GetMD5(Scenario.GetByArray(match.scenario));
+				scenarioMD5 = Game.GetMD5(Scenario.GetByteArray(match.scenario));
 			}
 			vM.Log("Match " + match.name + " loaded");
 		}
@@ -82,7 +82,7 @@ public class Match : AbstractFact
 
 	public static void Save(Match match, ViewManager vM, out string scenarioMD5, bool autosave)
 	{
-		scenarioMD5 = match.scenario == null ? string.Empty : Game.GetMD5(Scenario.GetByArray(match.scenario));
+		scenarioMD5 = match.scenario == null ? string.Empty : Game.GetMD5(Scenario.GetByteArray(match.scenario));
 		string path = Game.CONFIG[autosave ? Game.CONFIG_DIR_AUTOSAVE : Game.CONFIG_DIR_MATCHES];
 		using (StreamWriter sw = new StreamWriter(Path.Combine(path, match.name), false))
 		{

@@ -8,7 +8,7 @@ public class Net : Photon.PunBehaviour
 
 	Game game;
 
-	UDPBroadcast udpBroadcoast;
+	UDPBroadcast udpBroadcast;
 	public NetSync netSync;
 
 	static int SEND_RATE = 2;
@@ -30,7 +30,7 @@ public class Net : Photon.PunBehaviour
 	{
 		game = game_;
 		PhotonNetwork.autoJoinLobby = false;
-		udpBroadcoast = new UDPBroadcast(this);
+		udpBroadcast = new UDPBroadcast(this);
 		isInitialized = true;
 	}
 
@@ -43,10 +43,10 @@ public class Net : Photon.PunBehaviour
 	{
 		if(isInitialized)
 		{
-			if(udpBroadcoast.ipReceived != string.Empty)
+			if(udpBroadcast.ipReceived != string.Empty)
 			{
-				string ipToConnect = udpBroadcoast.ipReceived;
-				udpBroadcoast.ipReceived = string.Empty;
+				string ipToConnect = udpBroadcast.ipReceived;
+				udpBroadcast.ipReceived = string.Empty;
 				StartClient(ipToConnect);
 			}
 		}
@@ -57,14 +57,14 @@ public class Net : Photon.PunBehaviour
 		isHost = true;
 		isOnline = true;
 		isConnectedToOtherPlayer = false;
-		udpBroadcoast.StartBroadcastingIP();
+		udpBroadcast.StartBroadcastingIP();
 		InvokeRepeating("BroadcastIP", 1.0f, 1.0f);
 	}
 	
 	void BroadcastIP()
 	{
 		game.vM.Log("Waiting for other player to join ...");
-		udpBroadcoast.BroadcastIP();
+		udpBroadcast.BroadcastIP();
 	}
 	
 	public void StartReceivingIP(string password_)
@@ -73,7 +73,7 @@ public class Net : Photon.PunBehaviour
 		isOnline = true;
 		isConnectedToOtherPlayer = false;
 		password = password_;
-		udpBroadcoast.StartReceivingIP();
+		udpBroadcast.StartReceivingIP();
 		game.vM.Log("Waiting for master to start game...");
 	}
 	
@@ -156,7 +156,7 @@ public class Net : Photon.PunBehaviour
 			netSync = null;
 		}
 		
-		udpBroadcoast.StopUDPClient();
+		udpBroadcast.StopUDPClient();
 		
 		if(isHost)
 		{
@@ -177,7 +177,7 @@ public class Net : Photon.PunBehaviour
 		
 		Network.RemoveRPCs(player);
 		CancelInvoke("BroadcastIP");
-		udpBroadcoast.StopUDPClient();
+		udpBroadcast.StopUDPClient();
 		if(Network.isServer && netSync == null)
 		{
 			Network.Instantiate(unityNetSyncPrefab, Vector3.zero, Quaternion.identity, 0);
@@ -192,7 +192,7 @@ public class Net : Photon.PunBehaviour
 	
 	void OnConnectedToServer()
 	{
-		udpBroadcoast.StopUDPClient();
+		udpBroadcast.StopUDPClient();
 		game.vM.Log("Connected to Master");
 		
 	}

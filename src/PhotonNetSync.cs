@@ -38,7 +38,7 @@ public class PhotonNetSync : Photon.PunBehaviour, NetSync
 			
 			SendStartGamePlay(GetPlayerType(), game.ww2t.match.name, game.ww2t.match.scenarioName, 
 			                  game.ww2t.scenarioPlayer.fromAutosaveChoice, 
-			                  "v0.1.65a", Scenario.GetByArray(game.ww2t.scenario));
+			                  "v0.1.65a", Scenario.GetByteArray(game.ww2t.scenario));
 		}
 		else if(game.net.isHost && !otherPlayerIsHost)
 		{
@@ -66,7 +66,7 @@ public class PhotonNetSync : Photon.PunBehaviour, NetSync
 					
 					SendStartGamePlay(GetPlayerType(), game.ww2t.match.name, game.ww2t.match.scenarioName, 
 					                  game.ww2t.scenarioPlayer.fromAutosaveChoice, 
-					                  "v0.1.65a", Scenario.GetByArray(game.ww2t.scenario));
+					                  "v0.1.65a", Scenario.GetByteArray(game.ww2t.scenario));
 				}
 				else
 				{

@@ -45,7 +45,7 @@ public class PinTaskCheck {
 		// Adjust lists, put reused leaders into list again
 		this.leaders = leaders;
 		foreach (Leader l in this.leaders.ToArray()) {
-			CalculatedPinTaskCheckResult(l);
+			CalculatePinTaskCheckResult(l);
 			if (l.isPinned) {
 				leaders = new List<Leader>();
 				foreach (Leader l2 in this.leaders.ToArray()) {
@@ -57,10 +57,10 @@ public class PinTaskCheck {
 			}
 		}
 		foreach (Unit u in otherUnits) {
-			CalculatedPinTaskCheckResult(u);
+			CalculatePinTaskCheckResult(u);
 		}
 	}
-	private void CalculatedPinTaskCheckResult(Unit u) {
+	private void CalculatePinTaskCheckResult(Unit u) {
 		if (!u.isPinned) {
 			u.PinTaskCheck(number + GetLeadershipDRM(u));
 			if (u.isPinned) {

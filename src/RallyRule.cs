@@ -128,7 +128,7 @@ public class RallyRule: AbstractPhaseRule {
 
                 DiceRoll diceRoll = ww2t.dice.Roll(2);
                 int diceResult = diceRoll.sum;
-                int deSperationMoraleDRM = 0;
+                int desperationMoraleDRM = 0;
                 int morale = 0;
                 if(diceResult == 12) {
                     infantryToRally.Report (new object[] { ReportEvent.RALLY_FAILED_ID, diceResult, morale });
@@ -140,10 +140,10 @@ public class RallyRule: AbstractPhaseRule {
 
                 } else {
                     if(infantryToRally.isDesperationMorale) {
-                        deSperationMoraleDRM = 4;
+                        desperationMoraleDRM = 4;
                     }
 
-                    morale = diceResult + rallyDRM + deSperationMoraleDRM;
+                    morale = diceResult + rallyDRM + desperationMoraleDRM;
                     if(morale <= infantryToRally.brokenMorale) {
                         infantryToRally.Rally ();
 						nrOfRallied++;
@@ -157,7 +157,7 @@ public class RallyRule: AbstractPhaseRule {
 
                 viewEvent.AddValue(lineToDisplay, infantryToRally.GetType().ToString() + " #" + infantryToRally.id +
                     "  Morale " + infantryToRally.brokenMorale + " DR " + diceResult +
-                    ((rallyDRM + deSperationMoraleDRM) < 0 ? " -" : " +") + Mathf.Abs(rallyDRM + deSperationMoraleDRM) + " DRM = ", Color.black);
+                    ((rallyDRM + desperationMoraleDRM) < 0 ? " -" : " +") + Mathf.Abs(rallyDRM + desperationMoraleDRM) + " DRM = ", Color.black);
                 viewEvent.AddValue (lineToDisplay, morale.ToString (), Color.black);
             }
 

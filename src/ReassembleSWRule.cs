@@ -83,7 +83,7 @@ public class ReassembleSWRule: AbstractPhaseRule {
 
         if(canDo) {
             if(!infantry.supportWeapons.Contains(sw)) {
-                tooltip = Tooltip.TOOLTIP_DISASSEMBLE_POSESSION;
+                tooltip = Tooltip.TOOLTIP_DISASSEMBLE_POSSESSION;
                 canDo = false;
             }
         }

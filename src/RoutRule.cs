@@ -217,12 +217,12 @@ public class RoutRule : AbstractPhaseRule {
 					}
 
 					// break + open + LOS & NR = must rout
-					bool iIsInLOSNormalRangeOfKnownEnemy = false;
+					bool isInLOSNormalRangeOfKnownEnemy = false;
 					if (!inf.mustRout) {
 						if (inf.hex.IsOpenGroundForMovement()) {
-							iIsInLOSNormalRangeOfKnownEnemy = IsInLOSNormalRangeOfKnownEnemy(u, interdictingOwner);
+							isInLOSNormalRangeOfKnownEnemy = IsInLOSNormalRangeOfKnownEnemy(u, interdictingOwner);
 
-							if (iIsInLOSNormalRangeOfKnownEnemy && !inf.hasLowCrawled) {
+							if (isInLOSNormalRangeOfKnownEnemy && !inf.hasLowCrawled) {
 								inf.mustRout = true;
 							}
 						}
@@ -415,7 +415,7 @@ public class RoutRule : AbstractPhaseRule {
 
 	public bool CanEnterLocation(Unit u, Location l) {
 		bool canDo = false;
-		bool isADjacentToEnemy = false;
+		bool isAdjacentToEnemy = false;
 
 		string enemyOwner = Scenario.SCENARIO_DEFENDER;
 		if (u.owner == Scenario.SCENARIO_DEFENDER) {
@@ -437,13 +437,13 @@ public class RoutRule : AbstractPhaseRule {
 
 				if (kenu.location.IsADJACENT(l)) {
 					// the unit with the last know movement might have gone left, right or straight on...
-					isADjacentToEnemy = true;
+					isAdjacentToEnemy = true;
 					break;
 				}
 			}
 		}
 
-		if (canDo || isADjacentToEnemy) {
+		if (canDo || isAdjacentToEnemy) {
 			nonEnterableLocations.Add(l);
 			return false;
 		}

@@ -613,7 +613,7 @@ public class Scenario : AbstractFact {
 
 	#region XML & FILES
 
-	public static byte[] GetByArray (Scenario scenario_) {
+	public static byte[] GetByteArray (Scenario scenario_) {
 		return Game.SerializeObjectGetBytes (scenario_, new XmlSerializer(typeof(Scenario)));
 	}
 

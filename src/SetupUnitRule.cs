@@ -67,7 +67,7 @@ public class SetupUnitRule : AbstractPhaseRule
             }
         }
 
-        StackingLimit stackhingLimit;
+        StackingLimit stackingLimit;
 
         bool isAnyConcealed = false;
         if (canDo) {
@@ -133,8 +133,8 @@ public class SetupUnitRule : AbstractPhaseRule
 
         if (canDo) {
             // not overstacked
-            stackhingLimit = location.stackingLimit;
-            if (stackhingLimit.WouldBeOverstackedWhenAdded (units)) {
+            stackingLimit = location.stackingLimit;
+            if (stackingLimit.WouldBeOverstackedWhenAdded (units)) {
                 tooltip = Tooltip.TOOLTIP_SETUP_OVERSTACKED;
                 canDo = false;
             }

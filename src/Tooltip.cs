@@ -220,7 +220,7 @@ public class Tooltip {
     public static string TOOLTIP_DISASSEMBLE_SW_GOOD_ORDER = "Unit must be in Good Order";
     public static string TOOLTIP_DISASSEMBLE_SW_TYPE = "Only MMG or HMG can be disassembled";
     public static string TOOLTIP_DISASSEMBLE_SW_NATIONALITY = "Russian MGs cannot be disassembled";
-    public static string TOOLTIP_DISASSEMBLE_POSESSION = "Support Weapon must be possessed by Unit";
+    public static string TOOLTIP_DISASSEMBLE_POSSESSION = "Support Weapon must be possessed by Unit";
     public static string TOOLTIP_DISASSEMBLE_ALREADY = "Support Weapon is already disassembled";
     public static string TOOLTIP_ASSEMBLE_ALREADY = "Support Weapon is already assembled";
     public static string TOOLTIP_DISASSEMBLE_USAGE_COUNT = "Infantry has already used too many Support Weapons";
@@ -297,7 +297,7 @@ public class Tooltip {
     public static string TOOLTIP_CLOSE_COMBAT_INVALID_HEX = "Invalid Hex";
     public static string TOOLTIP_CLOSE_COMBAT_NOT_A_CC_LOCATION = "Select a CC location";
     public static string TOOLTIP_CLOSE_COMBAT_NOT_A_CC_LOCATION_DEFENDER = "Select the CC location mentioned in the event";
-    public static string TOOLTIP_CLOSE_COMBAT_CANT_CHANCE_BEFORE_SMC_LOCKED = "You cannot change group assignments before not both players have locked their SMC";
+    public static string TOOLTIP_CLOSE_COMBAT_CANT_CHANGE_BEFORE_SMC_LOCKED = "You cannot change group assignments before not both players have locked their SMC";
     public static string TOOLTIP_CLOSE_COMBAT_NO_VALID_ROW_UNIT = "No valid row index or unit ID";
     public static string TOOLTIP_CLOSE_COMBAT_UNIT_NOT_PART_OF_CC = "Unit is not part of CC in this location";
     public static string TOOLTIP_CLOSE_COMBAT_ROW_NOT_EXISTS = "Row to be assigned to does not exist";

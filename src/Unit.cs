@@ -98,11 +98,11 @@ public class Unit : PlayerCounter {
     
     public virtual void Move(float mfCost, Location targetLocation) {
 		mfSpent += mfCost;
-		LocationDirection locaationDirection = location.GetLocationDirectionTo(targetLocation);
-		if(locaationDirection == LocationDirection.Same || locaationDirection == LocationDirection.Up || locaationDirection == LocationDirection.Down) {
+		LocationDirection locationDirection = location.GetLocationDirectionTo(targetLocation);
+		if(locationDirection == LocationDirection.Same || locationDirection == LocationDirection.Up || locationDirection == LocationDirection.Down) {
 			terrainsPassed.Add(location.terrainID);
 		} else {
-			HexSide hexSide = hex.GetHexSideByDirection((Direction)locaationDirection);
+			HexSide hexSide = hex.GetHexSideByDirection((Direction)locationDirection);
 			terrainsPassed.Add(hexSide.terrainID);
 		}
 

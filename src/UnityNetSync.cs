@@ -39,7 +39,7 @@ public class UnityNetSync : MonoBehaviour, NetSync
 			
 			SendStartGamePlay(GetPlayerType(), game.ww2t.match.name, game.ww2t.match.scenarioName, 
 			                  game.ww2t.scenarioPlayer.fromAutosaveChoice, 
-			                  "v0.1.65a", Scenario.GetByArray(game.ww2t.scenario));
+			                  "v0.1.65a", Scenario.GetByteArray(game.ww2t.scenario));
 		}
 		else if(game.net.isHost && !otherPlayerIsHost)
 		{
@@ -67,7 +67,7 @@ public class UnityNetSync : MonoBehaviour, NetSync
 					
 					SendStartGamePlay(GetPlayerType(), game.ww2t.match.name, game.ww2t.match.scenarioName, 
 					                  game.ww2t.scenarioPlayer.fromAutosaveChoice, 
-					                  "v0.1.65a", Scenario.GetByArray(game.ww2t.scenario));
+					                  "v0.1.65a", Scenario.GetByteArray(game.ww2t.scenario));
 				}
 				else
 					game.vM.Log("Both players try to sync, not possible", Game.LOG_TYPE_ERROR);

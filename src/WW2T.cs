@@ -187,7 +187,7 @@ public class WW2T : AbstractFact {
 		}
 	}
 
-	public string GetCommandLineFromeCache() {
+	public string GetCommandLineFromCache() {
 		if (commandLineCachePosition < 0 || commandLineCachePosition >= commandLineCache.Count) {
 			return string.Empty;
 		}

@@ -11,7 +11,7 @@ public class WW2TAssignCCSMCEvent : WW2TEvent {
     public int locationID;
     public string actor;
 
-    private AssignSMCToCCMMCRule assignSMCTOCCMMCRule;
+    private AssignSMCToCCMMCRule assignSMCToCCMMCRule;
     private LockCCSMCRule lockCCSMCRule;
     private bool haveRulesBeenAdded;
     
@@ -55,8 +55,8 @@ public class WW2TAssignCCSMCEvent : WW2TEvent {
 
     
     private void AddRules() {
-        assignSMCTOCCMMCRule = new AssignSMCToCCMMCRule(ww2t.scenarioPlayer.GetCurrentPhase(), this);
-        ww2t.scenarioPlayer.GetCurrentPhase().AddRule(assignSMCTOCCMMCRule);
+        assignSMCToCCMMCRule = new AssignSMCToCCMMCRule(ww2t.scenarioPlayer.GetCurrentPhase(), this);
+        ww2t.scenarioPlayer.GetCurrentPhase().AddRule(assignSMCToCCMMCRule);
 		lockCCSMCRule = new LockCCSMCRule(ww2t.scenarioPlayer.GetCurrentPhase(), this);
         ww2t.scenarioPlayer.GetCurrentPhase().AddRule(lockCCSMCRule);
         haveRulesBeenAdded = true;
@@ -64,7 +64,7 @@ public class WW2TAssignCCSMCEvent : WW2TEvent {
 	
 	
 	public override void Free() {
-        ww2t.scenarioPlayer.GetCurrentPhase().RemoveRule(assignSMCTOCCMMCRule);
+        ww2t.scenarioPlayer.GetCurrentPhase().RemoveRule(assignSMCToCCMMCRule);
 		ww2t.scenarioPlayer.GetCurrentPhase().RemoveRule(lockCCSMCRule);
         ww2t.scenarioPlayer.UnblockEvent(this);
         ww2t.scenario.actor = previousActor;
