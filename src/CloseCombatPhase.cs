@@ -107,9 +107,9 @@
                 {
                     CloseCombatAttack cca = ww2t.scenario.GetCloseCombatAttack(loc);
                     cca.AddUnit(u);
-                    foreach (Unit dUnits in defenders)
+                    foreach (Unit defender in defenders)
                     {
-                        cca.AddUnit(dUnits);
+                        cca.AddUnit(defender);
                     }
                 }
             }
@@ -119,11 +119,11 @@
                 ambushDrmAttacker.SetModifier(DRModifier.LEADERSHIP(99.0f));
                 if (cca.location.terrain.Is(typeof(Wood)) || cca.location.terrain.Is(typeof(Building)))
                     cca.qualifiesForAmbush = true;
-                bool atLeastOneSMC = true;
+                bool noSMC = true;
                 foreach (Unit u in cca.attackerUnits)
                 {
                     if (u.Is(typeof(SMC)))
-                        atLeastOneSMC = false;
+                        noSMC = false;
                     if (cca.qualifiesForAmbush)
                     {
                         if (u.isInMelee)
@@ -134,15 +134,15 @@
                             GetAmbushDRM(ambushDrmAttacker, u);
                     }
                 }
-                if (atLeastOneSMC)
+                if (noSMC)
                     cca.attackerSMCLocked = true;
-                atLeastOneSMC = true;
+                noSMC = true;
                 DRM ambushDrmDefender = new DRM();
                 ambushDrmDefender.SetModifier(DRModifier.LEADERSHIP(99.0f));
                 foreach (Unit u in cca.defenderUnits)
                 {
                     if (u.Is(typeof(SMC)))
-                        atLeastOneSMC = false;
+                        noSMC = false;
                     if (cca.qualifiesForAmbush)
                     {
                         if (u.isInMelee)
@@ -153,7 +153,7 @@
                             GetAmbushDRM(ambushDrmDefender, u);
                     }
                 }
-                if (atLeastOneSMC)
+                if (noSMC)
                     cca.defenderSMCLocked = true;
                 if (cca.qualifiesForAmbush)
                     DoAmbushDr(cca, ambushDrmAttacker, ambushDrmDefender);

@@ -458,21 +458,21 @@ public class CloseCombatRule : AbstractPhaseRule
                     vM.Log("DRM against Unit #" + u.id + " " + (drms[groupID]).GetDebug() + " + " + drm.GetDebug());
                     
                     float finalDR = originalDR + totalDRM;
-                    int col = BLACK_KILL_NUMBERS[cctColumns[groupID]];
-                    vM.Log("FP Ratio " + ODDS_NAMES[cctColumns[groupID]] +", Kill Number " + col);
+                    int killNumber = BLACK_KILL_NUMBERS[cctColumns[groupID]];
+                    vM.Log("FP Ratio " + ODDS_NAMES[cctColumns[groupID]] +", Kill Number " + killNumber);
                     vE.AddValue("Against Unit #" + u.id + ((totalDRM < 0)?" -":" +") + Mathf.Abs(totalDRM) + " DRM = " + finalDR, Color.black);
                     vE.AddLine();
-                    if (finalDR <= col)
+                    if (finalDR <= killNumber)
                     {
-                        if (finalDR < col)
+                        if (finalDR < killNumber)
                         {
-                            vE.AddValue("KIA: finalDR < kill number " + col, Color.black);
+                            vE.AddValue("KIA: finalDR < kill number " + killNumber, Color.black);
                             unitsToBeKilled.Add(u);
                         }
                         else
                         {
                             unitsCR.Add(u);
-                            vE.AddValue("Partial kill/CR: finalDR == kill number " + col, Color.black);
+                            vE.AddValue("Partial kill/CR: finalDR == kill number " + killNumber, Color.black);
                         }
 
                         if (diceRoll.result[0] == 1)
@@ -489,7 +489,7 @@ public class CloseCombatRule : AbstractPhaseRule
                                         foreach (SupportWeapon sw in supportWeapons)
                                         {
                                             DiceRoll swdr = ww2t.dice.Roll(1);
-                                            if (swdr.sum <= col)
+                                            if (swdr.sum <= killNumber)
                                             {
                                                 vM.Log("Subsequent dr of " + swdr.sum + " <= Kill Number results in eliminated SW #" + sw.id);
                                                 sw.Destroy();
@@ -506,7 +506,7 @@ public class CloseCombatRule : AbstractPhaseRule
                     }
                     else
                     {
-                        vE.AddValue("No result: finalDR > kill number " + col, Color.black);
+                        vE.AddValue("No result: finalDR > kill number " + killNumber, Color.black);
                     }
                 }
             } else {

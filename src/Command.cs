@@ -44,6 +44,6 @@ public class Command : AbstractFact {
         }
     }
 
-    public void AddSendMessageString (string blabla) {
+    public void AddSendMessageString (string message) {
     }
 }

@@ -142,7 +142,7 @@ public class FireAttack {
 		resolution = new FireAttackResolution(ww2t, groupResults);
 	}
 
-	public void ShowEvent(FireGroup fireGroup, string actorNationality){
+	public void ShowEvent(FireGroup fireGroup, string actor){
 		ViewEvent viewEvent = new ViewEvent ();
 		foreach(KeyValuePair<Location, FireAttackTargetLocation> ftl in fireAttackTarget.fireAttackTargetLocations){
 			viewEvent.AddLocation(ftl.Key);
@@ -156,7 +156,7 @@ public class FireAttack {
 			type = "Thrown DC Detonation";
 		}
 		viewEvent.AddValue(type, Color.red);
-		viewEvent.AddValue(ww2t.scenario.GetNationalityBySide(actorNationality), Color.blue);
+		viewEvent.AddValue(ww2t.scenario.GetNationalityBySide(actor), Color.blue);
 		if(fireAttackType != FireAttackType.PlacedDC && fireAttackType != FireAttackType.ThrownDC && fireAttackType != FireAttackType.ThrownDCResponse){
 			string losInfo = "No LOS";
 			if (fireGroup.hasLOS == FireGroup.LOS_ALL) {

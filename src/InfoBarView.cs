@@ -223,12 +223,12 @@ public class InfoBarView : AbstractView {
 
 	private void AddLabel(string item) {
 
-		GameObject va = GameObject.Instantiate(this.infoBarTextPrefab);
-		Text textComponent = va.GetComponent<Text>();
+		GameObject labelObject = GameObject.Instantiate(this.infoBarTextPrefab);
+		Text textComponent = labelObject.GetComponent<Text>();
 		this.labels.Add(item, textComponent);
 
-		va.transform.SetParent(this.transform, false);
-		va.GetComponent<Text>().text = item;
+		labelObject.transform.SetParent(this.transform, false);
+		labelObject.GetComponent<Text>().text = item;
 	
 	}
 

@@ -109,8 +109,8 @@ public class PlaceDCRule : AbstractPhaseRule {
 					break;
 				}
 				StackingLimit stackingLimit = location.stackingLimit;
-				float mfAndh = stackingLimit.SimulateAddCounter (placingInfantry);
-				mfCost = ww2t.terrainChart.GetMF (placingInfantry.location, location) + mfAndh;
+				float stackingMFPenalty = stackingLimit.SimulateAddCounter (placingInfantry);
+				mfCost = ww2t.terrainChart.GetMF (placingInfantry.location, location) + stackingMFPenalty;
 				if (placingInfantry.GetMFWithWouldBeBonuses() < mfCost) {
 					tooltip = Tooltip.TOOLTIP_MOVEMENT_NOT_ENOUGH_MF + " MF: " + mfCost;
 					canDo = false;
@@ -162,15 +162,15 @@ public class PlaceDCRule : AbstractPhaseRule {
 		bool ok = Test (actor);
 		if (ok) {
 			mfCost = 0f;
-			float hack = 0f;
+			float unitMFCost = 0f;
 			MovingStack movingStack = ww2t.scenario.GetMovingStack (movingStackQuery, movingUnits, placingInfantry.location);
 			foreach (Unit unit in movingStack.GetUnits()) {
 				StackingLimit stackingLimit = location.stackingLimit;
-				float mfAndh = stackingLimit.SimulateAddCounter (unit);
-				hack = ww2t.terrainChart.GetMF (unit.location, location) + mfAndh;
-				unit.Move (hack ,placingInfantry.location);
+				float stackingMFPenalty = stackingLimit.SimulateAddCounter (unit);
+				unitMFCost = ww2t.terrainChart.GetMF (unit.location, location) + stackingMFPenalty;
+				unit.Move (unitMFCost ,placingInfantry.location);
 				unit.Refresh ();
-				mfCost = Mathf.Max (hack, mfCost);
+				mfCost = Mathf.Max (unitMFCost, mfCost);
 			}
 			dc.placedLocation = location.id;
 			dc.isIntendedToPlace = true;

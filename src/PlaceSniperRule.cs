@@ -77,13 +77,13 @@ public class PlaceSniperRule : AbstractPhaseRule {
 		ClearTargetHexes (otherSide);
 		int stackedCount = 0;
 		//determine onboard hexes with enemy units
-		List<Hex> hexesWithEntrenchedArmor = new List<Hex>();
+		List<Hex> hexesWithEnemyUnits = new List<Hex>();
 		foreach (Unit unit in ww2t.scenario.GetUnits(otherSide)) {
-			if (!hexesWithEntrenchedArmor.Contains (unit.location.hex) && !unit.location.hex.IsOffboard()) {
-				hexesWithEntrenchedArmor.Add (unit.location.hex);
+			if (!hexesWithEnemyUnits.Contains (unit.location.hex) && !unit.location.hex.IsOffboard()) {
+				hexesWithEnemyUnits.Add (unit.location.hex);
 			}
 		}
-		if (hexesWithEntrenchedArmor.Count == 0) {
+		if (hexesWithEnemyUnits.Count == 0) {
 			foreach (Hex hex in ww2t.map.GetHexagons()) {
 				if (!hex.IsOffboard ()) {
 					targetHexes [actor].Add (hex);
@@ -92,9 +92,9 @@ public class PlaceSniperRule : AbstractPhaseRule {
 		} else {
 			//determine hexes within six hexes of enemy units
 			Dictionary<Hex,int> possibleHexes = new Dictionary<Hex, int> ();
-			foreach (Hex hexWithEntrenchedArmor in hexesWithEntrenchedArmor) {
+			foreach (Hex hexWithEnemyUnits in hexesWithEnemyUnits) {
 				for (int radius = 1; radius <= 6; radius++) {
-					List<HexCubeCoord> ring = HexCubeCoord.RING (hexWithEntrenchedArmor.cubeCoord, radius);
+					List<HexCubeCoord> ring = HexCubeCoord.RING (hexWithEnemyUnits.cubeCoord, radius);
 					foreach (HexCubeCoord hexCubeCoord in ring) {
 						Hex hex = ww2t.map.GetHexByCubeCoord (hexCubeCoord);
 						if (hex != null && !hex.IsOffboard () && hex.GetUnits(otherSide).Count == 0) {

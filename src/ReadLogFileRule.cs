@@ -35,27 +35,27 @@ public class ReadLogFileRule: AbstractRule {
 	}
 
 	public bool Command_ReadLogFile (string actor, string logFileName) {
-		bool logFileRead = Test(actor);
+		bool canReadLogFile = Test(actor);
 		
-		if (logFileRead) {
+		if (canReadLogFile) {
 			vM.Log ("Reading log file...");
 			ww2t.ReadLogFileTimed (actor, logFileName, "0.1");
 		} else {
 			vM.Log (tooltip, Game.LOG_TYPE_ERROR);
 		}
-		return logFileRead;
+		return canReadLogFile;
 	}
 	
 	public bool Command_ReadLogFileTimed (string actor, string logFileName, string deltaTime_) {
-		bool logFileRead = Test(actor);
+		bool canReadLogFile = Test(actor);
 		
-		if (logFileRead) {
+		if (canReadLogFile) {
 			vM.Log ("Reading log file...");
 			ww2t.ReadLogFileTimed (actor, logFileName, deltaTime_);
 		} else {
 			vM.Log (tooltip, Game.LOG_TYPE_ERROR);
 		}
-		return logFileRead;
+		return canReadLogFile;
 	}
 	
 	public bool Command_AskCanReadLogFile(string actor, string item) {

@@ -267,7 +267,7 @@ public class RoutRule : AbstractPhaseRule {
 		ww2t.inspection.Refresh();
 	}
 
-	private bool IsInLOSNormalRangeOfKnownEnemy(Unit unit, string enemyNationality) {
+	private bool IsInLOSNormalRangeOfKnownEnemy(Unit unit, string enemySide) {
 		bool canDo = false;
 
 		foreach (LOSUnit losUnit in ww2t.scenario.GetListOfUnitsInLOSOf(unit)) {
@@ -295,10 +295,10 @@ public class RoutRule : AbstractPhaseRule {
 		return canDo;
 	}
 
-	private bool IsADJACENTToArmedKnownUnbrokenEnemy(Unit unit, string enemyNationality) {
+	private bool IsADJACENTToArmedKnownUnbrokenEnemy(Unit unit, string enemySide) {
 		bool canDo = false;
 		foreach (Location l in unit.location.GetADJACENTLocations()) {
-			foreach (Unit u in l.GetUnits(enemyNationality)) {
+			foreach (Unit u in l.GetUnits(enemySide)) {
 				if (u.IsOnboard() && u.IsKnownEnemy() && u.Is(typeof(Infantry))) {
 					Infantry inf = (Infantry)u;
 					// enemy isn't broken
@@ -414,7 +414,7 @@ public class RoutRule : AbstractPhaseRule {
 	}
 
 	public bool CanEnterLocation(Unit u, Location l) {
-		bool canDo = false;
+		bool isForbidden = false;
 		bool isAdjacentToEnemy = false;
 
 		string enemyOwner = Scenario.SCENARIO_DEFENDER;
@@ -423,19 +423,19 @@ public class RoutRule : AbstractPhaseRule {
 		}
 
 		if (l.GetUnits(enemyOwner).Count > 0) {
-			canDo = true;
+			isForbidden = true;
 		} else {
-			foreach (Unit kenu in ww2t.scenario.GetKnownEnemyUnitsDuringRout(u)) {
-				float previousDistance = originLocationRout.hex.DistanceFrom(kenu.hex);
-				float nextDistance = l.hex.DistanceFrom(kenu.hex);
+			foreach (Unit knownEnemyUnit in ww2t.scenario.GetKnownEnemyUnitsDuringRout(u)) {
+				float previousDistance = originLocationRout.hex.DistanceFrom(knownEnemyUnit.hex);
+				float nextDistance = l.hex.DistanceFrom(knownEnemyUnit.hex);
 
 				// if this is true, the routing unit is going closer to the enemy
 				if (nextDistance < previousDistance) {
-					canDo = true;
+					isForbidden = true;
 					break;
 				}
 
-				if (kenu.location.IsADJACENT(l)) {
+				if (knownEnemyUnit.location.IsADJACENT(l)) {
 					// the unit with the last know movement might have gone left, right or straight on...
 					isAdjacentToEnemy = true;
 					break;
@@ -443,7 +443,7 @@ public class RoutRule : AbstractPhaseRule {
 			}
 		}
 
-		if (canDo || isAdjacentToEnemy) {
+		if (isForbidden || isAdjacentToEnemy) {
 			nonEnterableLocations.Add(l);
 			return false;
 		}

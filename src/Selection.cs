@@ -526,8 +526,8 @@ public class Selection : AbstractFact {
 
     //HexVertex
     private void SelectHexVertex(string actor, SelectionContainer container, HexVertex hV) {
-        foreach(HexVertex hex in container.hexVertices.ToArray()) {
-            this.DeselectHexVertexInternal(actor, hex, container);
+        foreach(HexVertex hexVertex in container.hexVertices.ToArray()) {
+            this.DeselectHexVertexInternal(actor, hexVertex, container);
         }
         this.SelectHexVertexInternal(actor, hV, container);
     }

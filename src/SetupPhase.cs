@@ -87,30 +87,30 @@ public class SetupPhase : AbstractPhase {
 		//- control ground and locations with at least one Unit in it, else defending side
 		this.vM.Log("Setting up controlled hexes/locations/buildings at Scenario start...");
 
-		Boolean noOnboardDefender = true;
-		foreach (Unit defender in this.ww2t.scenario.GetUnits(Scenario.SCENARIO_ATTACKER)) {
-			if (defender.IsOnboard()) {
-				noOnboardDefender = false;
-				break;
-			}
-		}
-
 		Boolean noOnboardAttacker = true;
-		foreach (Unit attacker in this.ww2t.scenario.GetUnits(Scenario.SCENARIO_DEFENDER)) {
+		foreach (Unit attacker in this.ww2t.scenario.GetUnits(Scenario.SCENARIO_ATTACKER)) {
 			if (attacker.IsOnboard()) {
 				noOnboardAttacker = false;
 				break;
 			}
 		}
 
+		Boolean noOnboardDefender = true;
+		foreach (Unit defender in this.ww2t.scenario.GetUnits(Scenario.SCENARIO_DEFENDER)) {
+			if (defender.IsOnboard()) {
+				noOnboardDefender = false;
+				break;
+			}
+		}
+
 		//- assault mode
-		if (noOnboardDefender && !noOnboardAttacker) {
+		if (noOnboardAttacker && !noOnboardDefender) {
 			foreach (Hex hex in this.ww2t.map.hexagons) {
 				hex.SetControl(Scenario.SCENARIO_DEFENDER);
 			}
 		}
 		//- assault mode
-		else if (noOnboardAttacker && !noOnboardDefender) {
+		else if (noOnboardDefender && !noOnboardAttacker) {
 			foreach (Hex hex in this.ww2t.map.hexagons) {
 				hex.SetControl(Scenario.SCENARIO_ATTACKER);
 			}

@@ -51,7 +51,7 @@ public class TargetSniperRule : AbstractPhaseRule
 			DiceRoll dr = ww2t.dice.Roll(2);
 			int targetDR = dr.result[0] - 1;
 			int distance = dr.result[1];
-			int backup = 0;
+			int distanceMoved = 0;
 			Hex nextHex = null;
 			while (distance > 0)
 			{
@@ -60,7 +60,7 @@ public class TargetSniperRule : AbstractPhaseRule
 
 				if (nextHex != null)
 				{
-					backup = distance;
+					distanceMoved = distance;
 					distance = 0;
 				}
 				distance--;
@@ -71,7 +71,7 @@ public class TargetSniperRule : AbstractPhaseRule
 				nextHex = sn.hex;
 			}
 
-			vM.Log("Sniper moved " + backup + " hexes in direction " + (targetDR+1) + " according to Target Hex DR to " + nextHex.x + "," + nextHex.y);
+			vM.Log("Sniper moved " + distanceMoved + " hexes in direction " + (targetDR+1) + " according to Target Hex DR to " + nextHex.x + "," + nextHex.y);
 
 
 			if (nextHex.GetUnits(sniperEvent.againstSide).Count == 0)
@@ -100,15 +100,15 @@ public class TargetSniperRule : AbstractPhaseRule
 				ve.AddLine ();
 
 				List<PlayerCounter> units = nextHex.GetUnitsOrSnipers ( sniperEvent.againstSide);
-				List<Location> units2 = new List<Location> ();
+				List<Location> occupiedLocations = new List<Location> ();
 				foreach (PlayerCounter pc in units)
 				{
-					if (!units2.Contains (pc.location))
+					if (!occupiedLocations.Contains (pc.location))
 					{
-						units2.Add (pc.location);
+						occupiedLocations.Add (pc.location);
 					}
 				}
-				Location loc = units2 [UnityEngine.Random.Range (0, units2.Count)];
+				Location loc = occupiedLocations [UnityEngine.Random.Range (0, occupiedLocations.Count)];
 				List<PlayerCounter> playerCounters = nextHex.GetUnitsAsPlayerCounters (sniperEvent.againstSide, loc);
 			
 				Sniper snSide = ww2t.scenario.GetSniper (sniperEvent.againstSide);

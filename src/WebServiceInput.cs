@@ -734,8 +734,8 @@ public class WebServiceInput : MonoBehaviour, InputInterface {
 
 	private void SubmitResultWon(int id) {
 		iM.ww2t.game.vM.CancelDialog(0);
-		bool iAmHost = (webService.matchLoaded.matchHostID == webService.userLoggedIn.id && webService.matchLoaded.hostRole == Scenario.SCENARIO_ATTACKER) || (webService.matchLoaded.matchGuestID == webService.userLoggedIn.id && webService.matchLoaded.hostRole == Scenario.SCENARIO_DEFENDER);
-		iM.ww2t.webService.FinishMatch(webService.matchLoaded.id.ToString(), webService.matchLoaded.matchHostID == webService.userLoggedIn.id ? ScenarioPlayer.MULTIPLAYER_ROLE_MASTER : ScenarioPlayer.MULTIPLAYER_ROLE_CLIENT, iAmHost ? true : false);
+		bool iAmAttacker = (webService.matchLoaded.matchHostID == webService.userLoggedIn.id && webService.matchLoaded.hostRole == Scenario.SCENARIO_ATTACKER) || (webService.matchLoaded.matchGuestID == webService.userLoggedIn.id && webService.matchLoaded.hostRole == Scenario.SCENARIO_DEFENDER);
+		iM.ww2t.webService.FinishMatch(webService.matchLoaded.id.ToString(), webService.matchLoaded.matchHostID == webService.userLoggedIn.id ? ScenarioPlayer.MULTIPLAYER_ROLE_MASTER : ScenarioPlayer.MULTIPLAYER_ROLE_CLIENT, iAmAttacker);
 		iM.ww2t.Do(
 			WW2T.ACTOR_ENGINE,
 			"WSShowMatch",
@@ -748,8 +748,8 @@ public class WebServiceInput : MonoBehaviour, InputInterface {
 	
 	private void SubmitResultLost(int id) {
 		iM.ww2t.game.vM.CancelDialog(0);
-		bool iAmHost = (webService.matchLoaded.matchHostID == webService.userLoggedIn.id && webService.matchLoaded.hostRole == Scenario.SCENARIO_ATTACKER) || (webService.matchLoaded.matchGuestID == webService.userLoggedIn.id && webService.matchLoaded.hostRole == Scenario.SCENARIO_DEFENDER);
-		iM.ww2t.webService.FinishMatch(webService.matchLoaded.id.ToString(), webService.matchLoaded.matchHostID == webService.userLoggedIn.id ? ScenarioPlayer.MULTIPLAYER_ROLE_MASTER : ScenarioPlayer.MULTIPLAYER_ROLE_CLIENT, iAmHost ? false : true);
+		bool iAmAttacker = (webService.matchLoaded.matchHostID == webService.userLoggedIn.id && webService.matchLoaded.hostRole == Scenario.SCENARIO_ATTACKER) || (webService.matchLoaded.matchGuestID == webService.userLoggedIn.id && webService.matchLoaded.hostRole == Scenario.SCENARIO_DEFENDER);
+		iM.ww2t.webService.FinishMatch(webService.matchLoaded.id.ToString(), webService.matchLoaded.matchHostID == webService.userLoggedIn.id ? ScenarioPlayer.MULTIPLAYER_ROLE_MASTER : ScenarioPlayer.MULTIPLAYER_ROLE_CLIENT, !iAmAttacker);
 		iM.ww2t.Do(
 			WW2T.ACTOR_ENGINE,
 			"WSShowMatch",

@@ -151,8 +151,8 @@ public class WithdrawFromAmbushRule : AbstractPhaseRule
         bool result = Test(actor);
         if (result)
         {
-            float maxWeight = 0;
-            float defaultWeight = 0;
+            float maxMFCost = 0;
+            float mfCost = 0;
             ViewEvent viewEvent = new ViewEvent();
             viewEvent.AddLocation(targetLocation);
             viewEvent.AddLine();
@@ -164,17 +164,17 @@ public class WithdrawFromAmbushRule : AbstractPhaseRule
             { // each unit allready tested, actor owns unit
                 StackingLimit sl = targetLocation.stackingLimit;
 
-                defaultWeight = sl.SimulateAddCounter(unit);
-                defaultWeight = terrainEntranceCost + defaultWeight;
+                mfCost = sl.SimulateAddCounter(unit);
+                mfCost = terrainEntranceCost + mfCost;
 
-                if (defaultWeight >= 4)
+                if (mfCost >= 4)
                     unit.Exhaust();
 
                 unit.mustCC = false;
                 unit.isInMelee = false;
-                unit.Move(defaultWeight, targetLocation);
+                unit.Move(mfCost, targetLocation);
 
-                maxWeight = Mathf.Max(defaultWeight, maxWeight);
+                maxMFCost = Mathf.Max(mfCost, maxMFCost);
                 viewEvent.AddLine();
                 viewEvent.AddValue("Unit #" + unit.id, Color.blue);
                 ccA.RemoveUnit(unit);
