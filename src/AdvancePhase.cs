@@ -11,7 +11,7 @@ public class AdvancePhase : AbstractPhase
         rules.Add(new AdvanceRule(this));
         foreach (Rule r in rules)
         {
-            ww2t.Add((Fact)r);
+            ww2t.Add(r);
         }
     }
 

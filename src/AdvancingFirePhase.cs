@@ -12,7 +12,7 @@ public class AdvancingFirePhase : AbstractPhase
         rules.Add(new ResolvePlacedDCRule(this));
         foreach (Rule r in rules)
         {
-            ww2t.Add((Fact)r);
+            ww2t.Add(r);
         }
     }
 

@@ -34,9 +34,7 @@ public class DashRule : AbstractPhaseRule
 	 */
 	public override bool Test_UI(string actor)
 	{					    	
-		bool bCanDo = false;
-		
-		bCanDo = Test(actor);
+		bool bCanDo = Test(actor);
 		if (bCanDo)
 		{
 			vM.Display("EnableButton", "Street Dash");

@@ -17,7 +17,7 @@ public class DefensiveFirePhase : AbstractPhase
         rules.Add(new ReassembleSWRule(this));
         foreach (Rule r in rules)
         {
-            ww2t.Add((Fact)r);
+            ww2t.Add(r);
         }
     }
 

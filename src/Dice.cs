@@ -80,7 +80,7 @@ public class Dice : AbstractFact
             if (result.Count >= 1 && kvp.Key < lastKey)
                 break;
             lastKey = kvp.Key;
-            result.Add((Unit)input[kvp.Value]);           //the index value for the input list of units which is stored
+            result.Add(input[kvp.Value]);           //the index value for the input list of units which is stored
         }                                           //with the value we take from the list, which is the dice score
         return result;
     }
@@ -88,8 +88,7 @@ public class Dice : AbstractFact
     //gets a single roll
     private int GetDiceRoll()
     {
-        int diceRoll = UnityEngine.Random.Range(1, 7);
-        return diceRoll;
+        return UnityEngine.Random.Range(1, 7);
     }
 
    

@@ -231,7 +231,7 @@ public class FireGroup {
                 }
                 if(canDo) {
                     FireGroupFP tempFireGroupFP = new FireGroupFP(mmc.id);
-                    if(infantryLosingInherentFirepower.Contains((Infantry)mmc) || mmc.hasLostInherentFirepower) {
+                    if(infantryLosingInherentFirepower.Contains(mmc) || mmc.hasLostInherentFirepower) {
                         tempFireGroupFP.SetBaseValue(0f);
                     }else { // don't bother doing this if has no Inherent Firepower
                         tempFireGroupFP.SetBaseValue(mmc.fp);

@@ -123,12 +123,11 @@ public class Infantry : Unit {
 	}
 
 	public virtual float GetPPMFMalus () {
-		float locationPP = pp;
 		float ipc = GetIPC();
 		if (isExhausted) {
 			ipc -= 1f;
 		}
-		return Mathf.Max(locationPP - ipc, 0);
+		return Mathf.Max(pp - ipc, 0);
 	}
 
 	public override void Refresh () {

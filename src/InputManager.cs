@@ -62,8 +62,7 @@ public class GameInput : MonoBehaviour {
 
 	private void Update() {
 		for (int i = 0; i < 2; i++) {
-			bool down = Input.GetMouseButton(i);
-			wasTouchDown[i] = down;
+			wasTouchDown[i] = Input.GetMouseButton(i);
 			isTouchDown[i] = Input.GetMouseButtonDown(i);
 			touchPositionDelta[i] = Input.mousePosition - touchPosition[i];
 			touchPosition[i] = Input.mousePosition;

@@ -25,7 +25,7 @@
             rules.Add(new DashRule(this));
             foreach (Rule r in rules)
             {
-                ww2t.Add((Fact)r);
+                ww2t.Add(r);
             }
         }
 
@@ -53,13 +53,11 @@
             {
                 if (c.Is(typeof(ResidualFirepower)))
                 {
-                    ResidualFirepower resFP = (ResidualFirepower)c;
-                    ww2t.scenario.RemoveCounter(resFP);
+                    ww2t.scenario.RemoveCounter(c);
                 }
                 else if (c.Is(typeof(SmokeGrenade)))
                 {
-                    SmokeGrenade smokeGrenade = (SmokeGrenade)c;
-                    ww2t.scenario.RemoveCounter(smokeGrenade);
+                    ww2t.scenario.RemoveCounter(c);
                 }
                 else if (c.Is(typeof(Unit)))
                 {
@@ -362,8 +360,7 @@
             }
             if (canEndPhase)
             {
-                MovingStack movestack = ww2t.scenario.GetLastUnfinishedBypassStack();
-                if (movestack != null)
+                if (ww2t.scenario.GetLastUnfinishedBypassStack() != null)
                 {
                     tooltipEndPhase = Tooltip.TOOLTIP_MOVEMENT_BYPASS_NOT_ENDED;
                     canEndPhase = false;

@@ -18,7 +18,7 @@ public class PrepFirePhase : AbstractPhase
         rules.Add(new ReassembleSWRule(this));
         foreach (Rule r in rules)
         {
-            ww2t.Add((Fact)r);
+            ww2t.Add(r);
         }
     }
 

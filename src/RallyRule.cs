@@ -168,7 +168,7 @@ public class RallyRule: AbstractPhaseRule {
 
 			ConcealmentCheck concealmentCheck = new ConcealmentCheck (ww2t);
 			List<Unit> unitsToCheck = new List<Unit> ();
-			unitsToCheck.Add ( (Unit)leaderThatRallies);
+			unitsToCheck.Add (leaderThatRallies);
 			concealmentCheck.CheckLossWhileInLOSOfGoodOrderEnemyGroundUnit (unitsToCheck, true, false);
 			concealmentCheck.RequestRevealEvent (unitsToCheck, actor, ww2t.scenario.GetOtherSide (actor));
             

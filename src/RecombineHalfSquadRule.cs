@@ -116,8 +116,8 @@ public class RecombineHalfSquadRule: AbstractPhaseRule {
 
             ConcealmentCheck concealmentCheck = new ConcealmentCheck(ww2t);
 			List<Unit> unitsToCheck = new List<Unit> ();
-			unitsToCheck.Add ((Unit)leader);
-			unitsToCheck.Add((Unit)squad);
+			unitsToCheck.Add (leader);
+			unitsToCheck.Add(squad);
 			concealmentCheck.CheckLossWhileInLOSOfGoodOrderEnemyGroundUnit (unitsToCheck, true, false);
 			concealmentCheck.RequestRevealEvent (unitsToCheck, actor, ww2t.scenario.GetOtherSide (actor));
             

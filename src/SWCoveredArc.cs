@@ -130,9 +130,9 @@ public class SWCoveredArc {
 		}
 		else {
 			Hex hInDirectionOfHex = ww2t.map.GetHexInDirectionOfHex(sw.hex, (Direction) direction);
-			Vector2 vectCWorldPos = (Vector2) hInDirectionOfHex.worldPos - (Vector2) sw.hex.worldPos;
+			Vector2 vectCWorldPos = hInDirectionOfHex.worldPos - sw.hex.worldPos;
 			vectCWorldPos = vectCWorldPos.normalized;
-			Vector2 vectTargetWorldPos = (Vector2) l.hex.worldPos - (Vector2) sw.hex.worldPos;
+			Vector2 vectTargetWorldPos = l.hex.worldPos - sw.hex.worldPos;
 			vectTargetWorldPos = vectTargetWorldPos.normalized;
 			int iAng = (int) Mathf.Round(GetAngle2(vectCWorldPos, vectTargetWorldPos));
 			if (iAng == 360) {

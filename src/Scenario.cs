@@ -553,7 +553,7 @@ public class Scenario : AbstractFact {
 
 	public void AddSniper (Sniper s) {
 		sniperByOwner.Add (s.owner, s);
-		AddCounter ((Counter)s);
+		AddCounter (s);
 	}
 	public void AddCounter (Counter c) {
 		c.id = nextCounterID;

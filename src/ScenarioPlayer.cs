@@ -117,10 +117,8 @@ public class ScenarioPlayer : AbstractFact
 
 	public void CheckEventQueue()
 	{
-		WW2TEvent e = null;
-		foreach(WW2TEvent o in ww2t.scenario.GetEventQueue().ToArray())
+		foreach(WW2TEvent e in ww2t.scenario.GetEventQueue().ToArray())
 		{
-			e = o;
 			if (!e.hasBeenDisplayed)
 			{
 				e.Display();

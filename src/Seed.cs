@@ -16,7 +16,7 @@ public class Seed : MonoBehaviour
         GameObject gameObj = GameObject.Find("Game(Clone)");
         if (gameObj == null)
         {
-            this.game = (Game)GameObject.Instantiate(this.gamePrefab).GetComponent<Game>();
+            this.game = GameObject.Instantiate(this.gamePrefab).GetComponent<Game>();
         } else
         {
             this.game = gameObj.GetComponent<Game>();

@@ -28,8 +28,7 @@ public class SendMessageRule : AbstractRule
 
     public override bool Test_UI (string actor)
     {
-        bool ret = Test (actor);
-        return ret;
+        return Test (actor);
     }
 
     public override bool Test (string actor)

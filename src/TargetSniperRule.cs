@@ -112,7 +112,7 @@ public class TargetSniperRule : AbstractPhaseRule
 				List<PlayerCounter> playerCounters = nextHex.GetUnitsAsPlayerCounters (sniperEvent.againstSide, loc);
 			
 				Sniper snSide = ww2t.scenario.GetSniper (sniperEvent.againstSide);
-				if (!snSide.IsOffboard () && snSide.hex == loc.hex && !playerCounters.Contains((PlayerCounter)snSide))
+				if (!snSide.IsOffboard () && snSide.hex == loc.hex && !playerCounters.Contains(snSide))
 				{
 					playerCounters.Add (snSide);
 				}
@@ -231,8 +231,7 @@ public class TargetSniperRule : AbstractPhaseRule
 
 				if (loc.GetUnits(sniperEvent.againstSide).Count == 0)
 				{
-					List<Unit> units3 = loc.GetUnits (sniperEvent.bySide);
-					foreach (Unit u in units3)
+					foreach (Unit u in loc.GetUnits (sniperEvent.bySide))
 					{
 						if (u.isInMelee)
 						{

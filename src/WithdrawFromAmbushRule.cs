@@ -162,9 +162,7 @@ public class WithdrawFromAmbushRule : AbstractPhaseRule
             viewEvent.AddValue("To Loc# " + targetLocation.id, Color.black);
             foreach (Unit unit in units)
             { // each unit allready tested, actor owns unit
-                StackingLimit sl = targetLocation.stackingLimit;
-
-                mfCost = sl.SimulateAddCounter(unit);
+                mfCost = targetLocation.stackingLimit.SimulateAddCounter(unit);
                 mfCost = terrainEntranceCost + mfCost;
 
                 if (mfCost >= 4)
