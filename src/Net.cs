@@ -284,7 +284,7 @@ public class Net : Photon.PunBehaviour
 				{
 					StopNetwork();
 				}
-				PhotonNetwork.ConnectUsingSettings("v0.1.65a");
+				PhotonNetwork.ConnectUsingSettings(Game.VERSION);
 			}
 			catch(System.Net.Sockets.SocketException ee)
 			{

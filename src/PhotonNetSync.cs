@@ -38,7 +38,7 @@ public class PhotonNetSync : Photon.PunBehaviour, NetSync
 			
 			SendStartGamePlay(GetPlayerType(), game.ww2t.match.name, game.ww2t.match.scenarioName, 
 			                  game.ww2t.scenarioPlayer.fromAutosaveChoice, 
-			                  "v0.1.65a", Scenario.GetByteArray(game.ww2t.scenario));
+			                  Game.VERSION, Scenario.GetByteArray(game.ww2t.scenario));
 		}
 		else if(game.net.isHost && !otherPlayerIsHost)
 		{
@@ -57,7 +57,7 @@ public class PhotonNetSync : Photon.PunBehaviour, NetSync
 					
 					SendStartGamePlay(GetPlayerType(), game.ww2t.match.name, game.ww2t.match.scenarioName, 
 					                  game.ww2t.scenarioPlayer.fromAutosaveChoice, 
-					                  "v0.1.65a", null);
+					                  Game.VERSION, null);
 				}
 				else if(otherPlayerWillSync)
 				{
@@ -66,7 +66,7 @@ public class PhotonNetSync : Photon.PunBehaviour, NetSync
 					
 					SendStartGamePlay(GetPlayerType(), game.ww2t.match.name, game.ww2t.match.scenarioName, 
 					                  game.ww2t.scenarioPlayer.fromAutosaveChoice, 
-					                  "v0.1.65a", Scenario.GetByteArray(game.ww2t.scenario));
+					                  Game.VERSION, Scenario.GetByteArray(game.ww2t.scenario));
 				}
 				else
 				{
@@ -160,7 +160,7 @@ public class PhotonNetSync : Photon.PunBehaviour, NetSync
 
 	public void SendScenarioHash()
 	{
-		myNetworkView.RPC("ReceiveScenarioHash", PhotonTargets.Others, game.ww2t.scenarioPlayer.scenarioMD5, "v0.1.65a");
+		myNetworkView.RPC("ReceiveScenarioHash", PhotonTargets.Others, game.ww2t.scenarioPlayer.scenarioMD5, Game.VERSION);
 	}
 	
 	[PunRPC]

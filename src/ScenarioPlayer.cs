@@ -167,7 +167,7 @@ public class ScenarioPlayer : AbstractFact
 			match = Match.Load(vM, matchFileNameChoice, out scenarioMD5, fromAutosave);
 		}
 
-		StartMatchInternal(Game.GetRandomSeed(), match, scenarioMD5, "v0.1.65a");
+		StartMatchInternal(Game.GetRandomSeed(), match, scenarioMD5, Game.VERSION);
 	}
 
 	public void StartMatch(int randomSeed, 
@@ -226,7 +226,7 @@ public class ScenarioPlayer : AbstractFact
 			isScenarioHashInSync = false;
 			vM.Log ("Scenarios not the same, check that both players have loaded the same Scenario", Game.LOG_TYPE_ERROR);
 		}
-		else if (otherPlayersGameVersion != "v0.1.65a")
+		else if (otherPlayersGameVersion != Game.VERSION)
 		{
 			Debug.Log("Game version: v0.1.65a != " + otherPlayersGameVersion);
 			isScenarioHashInSync = false;
@@ -599,7 +599,7 @@ public class ScenarioPlayer : AbstractFact
 				ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN)
 			{
 				myScenarioMD5ToVerify = scenarioMD5;
-				VerifyScenarioHash(otherScenarioMD5ToVerify, "v0.1.65a");
+				VerifyScenarioHash(otherScenarioMD5ToVerify, Game.VERSION);
 				ww2t.game.net.netSync.SendScenarioHash();
 			}
 		}
@@ -627,7 +627,7 @@ public class ScenarioPlayer : AbstractFact
 			myScenarioMD5ToVerify = string.Empty;
 		}
 		
-		if (otherPlayersGameVersion != "v0.1.65a")
+		if (otherPlayersGameVersion != Game.VERSION)
 		{
 			isScenarioHashInSync = false;
 			GetCurrentPhase().Refresh();

@@ -67,7 +67,7 @@ public class SupportWeapon : PlayerCounter {
 		Report(new object[] { ReportEvent.SW_DROPPED_ID, isPossessedByInfantry.id});
 		isPossessedByInfantry.RemoveSupportWeapon(this);
 		isPossessed = false;
-		isPossessedBy = -1;
+		isPossessedBy = Counter.NONE;
 		isPossessedByInfantry = null;
 		if (hasFireLane) {
 			vM.Log("Fire Lane cancelled, SW no longer in possession of operator # " + id);

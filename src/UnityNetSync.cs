@@ -39,7 +39,7 @@ public class UnityNetSync : MonoBehaviour, NetSync
 			
 			SendStartGamePlay(GetPlayerType(), game.ww2t.match.name, game.ww2t.match.scenarioName, 
 			                  game.ww2t.scenarioPlayer.fromAutosaveChoice, 
-			                  "v0.1.65a", Scenario.GetByteArray(game.ww2t.scenario));
+			                  Game.VERSION, Scenario.GetByteArray(game.ww2t.scenario));
 		}
 		else if(game.net.isHost && !otherPlayerIsHost)
 		{
@@ -58,7 +58,7 @@ public class UnityNetSync : MonoBehaviour, NetSync
 					
 					SendStartGamePlay(GetPlayerType(), game.ww2t.match.name, game.ww2t.match.scenarioFileName, 
 					                  game.ww2t.scenarioPlayer.fromAutosaveChoice, 
-					                  "v0.1.65a", new byte[1]);
+					                  Game.VERSION, new byte[1]);
 				}
 				else if(otherPlayerWillSync)
 				{
@@ -67,7 +67,7 @@ public class UnityNetSync : MonoBehaviour, NetSync
 					
 					SendStartGamePlay(GetPlayerType(), game.ww2t.match.name, game.ww2t.match.scenarioName, 
 					                  game.ww2t.scenarioPlayer.fromAutosaveChoice, 
-					                  "v0.1.65a", Scenario.GetByteArray(game.ww2t.scenario));
+					                  Game.VERSION, Scenario.GetByteArray(game.ww2t.scenario));
 				}
 				else
 					game.vM.Log("Both players try to sync, not possible", Game.LOG_TYPE_ERROR);
@@ -158,7 +158,7 @@ public class UnityNetSync : MonoBehaviour, NetSync
 
 	public void SendScenarioHash()
 	{
-		myNetworkView.RPC("ReceiveScenarioHash", RPCMode.Others, game.ww2t.scenarioPlayer.scenarioMD5, "v0.1.65a");
+		myNetworkView.RPC("ReceiveScenarioHash", RPCMode.Others, game.ww2t.scenarioPlayer.scenarioMD5, Game.VERSION);
 	}
 
 	[RPC]

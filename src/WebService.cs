@@ -1118,7 +1118,7 @@ public class WebService : AbstractFact
             JSONMatchResult jsonMatchResult = jObject.ToObject<JSONMatchResult>();
             message = "You result has been submitted.";
             
-            if(jsonMatchResult.matchStatus == 2)
+            if(jsonMatchResult.matchStatus == JSONMatch.MATCH_STATUS_STARTED)
             {
                 message = message + " You Elo score will be updated once the other player has submitted the result as well. The new Elo scores will be ";
             }
