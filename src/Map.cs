@@ -153,7 +153,7 @@ public class Map : AbstractFact {
     }
 
     public static Direction GetDirectionOfRotation(float rotation) {
-        int ix = Mathf.RoundToInt(rotation / 60f) % 6;
+        int ix = Mathf.RoundToInt(rotation / Hex.TURN_60) % 6;
         if (ix < 0) {
             ix += 6;
         }
