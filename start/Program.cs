@@ -17,6 +17,7 @@ public static class Program {
 	static List<Action> pending = new List<Action>();
 
 	public static int Main(string[] args) {
+		System.Runtime.ExceptionServices.ExceptionHandling.SetUnhandledExceptionHandler(e => { Debug.LogException(e); return true; });
 		Start(args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "ww2t-data"));
 		if (args.Length > 1 && args[1] == "relay") {
 			new PhotonRelay(PhotonNetwork.PhotonServerSettings.ServerAddress, PhotonNetwork.PhotonServerSettings.ServerPort);
