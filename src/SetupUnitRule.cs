@@ -110,15 +110,6 @@ public class SetupUnitRule : AbstractPhaseRule
                     }
                 }
             }
-            subtractConcealmentPoint = false;
-            if (canDo && isAnyConcealed && isAnyConcealedOld) {
-                subtractConcealmentPoint = true;
-                if ( setupArea.concealmentPoints == 0 && ! addConcealmentPoint) {
-                    tooltip = Tooltip.TOOLTIP_SETUP_SPLIT_CONCEALED;
-                    canDo = false;
-                }
-            }
-
             addConcealmentPoint = false;
             if (canDo) {
                 // any other Unit in the new location is concealed
@@ -127,6 +118,15 @@ public class SetupUnitRule : AbstractPhaseRule
                         addConcealmentPoint = true;
                         break;
                     }
+                }
+            }
+
+            subtractConcealmentPoint = false;
+            if (canDo && isAnyConcealed && isAnyConcealedOld) {
+                subtractConcealmentPoint = true;
+                if ( setupArea.concealmentPoints == 0 && ! addConcealmentPoint) {
+                    tooltip = Tooltip.TOOLTIP_SETUP_SPLIT_CONCEALED;
+                    canDo = false;
                 }
             }
         }

@@ -88,6 +88,8 @@ public class MatchTests {
 		Dummy dummy = game.ww2t.scenario.counters.OfType<Dummy>().Single();
 		Do("SelectPlayerCountersNew True True True " + dummy.id, "click Remove\\nDummy Unit");
 		Assert.Empty(game.ww2t.scenario.counters.OfType<Dummy>());
+		Do("SelectPlayerCountersNew True True True 2", "click (Un-)Conceal\\nUnit", "DeselectAll True True True", "SelectCounter True True True 2", "SelectLocation True True True 56", "SetupUnit True True True");
+		Assert.Equal(new[] { 56, 0 }, new[] { Counter(2).location.id, ((SetupArea)Counter(0)).concealmentPoints });
 		Click("Commit Setup");
 		Click("Commit Setup");
 		PlaceSniper(23);
