@@ -198,6 +198,18 @@ public class MovementFireTests {
 	}
 
 	[Fact]
+	public void FinalProtectiveFireMakesTheFirersCheckMoraleWithTheirLeadersDRM() {
+		Play(Scenario.PHASE_NAME_MOVEMENT);
+		Put(20, 30);
+		As("SelectPlayerCountersNew True True True 20", "SelectLocation True True True 31", "Move True True True");
+		Counter<Unit>(2).hasFinalFired = true;
+		Seed(d => d.Roll(2).sum == 7);
+		string log = As("SelectCounter True True True 2", "SelectCounter True True True 4", "SelectLocation True True True 31", "FirstFire True True True");
+		Assert.Contains("Some units using Final Protect. Fire", log);
+		Assert.True(Counter<Unit>(2).IsInGoodOrder() && !Counter<Unit>(2).isPinned);
+	}
+
+	[Fact]
 	public void AnEffectiveSniperAttackLetsTheTargetsCheckTheSniper() {
 		Play(Scenario.PHASE_NAME_PREP_FIRE);
 		Seed(d => d.Roll(2).sum == game.ww2t.scenario.sanDefender && d.Roll(1).sum <= 2);
