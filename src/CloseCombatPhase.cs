@@ -57,16 +57,16 @@
                             i.isTemporarilyImmobilized = false;
                             hasChanged = true;
                         }
-                        if (u.hasFired)
-                        {
-                            u.hasFired = false;
-                            hasChanged = true;
-                        }
-                        if (u.hasMoved)
-                        {
-                            u.hasMoved = false;
-                            hasChanged = true;
-                        }
+                    }
+                    if (u.hasFired)
+                    {
+                        u.hasFired = false;
+                        hasChanged = true;
+                    }
+                    if (u.hasMoved)
+                    {
+                        u.hasMoved = false;
+                        hasChanged = true;
                     }
                     if (u.owner == ww2t.scenario.attacker)
                     {
