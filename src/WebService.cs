@@ -830,7 +830,9 @@ public class WebService : AbstractFact
      */
     public void Command_WSRegister(string actor, string name, string password, string email)
     {
-        this.Call("register?name=" + name + "&email=" + email + "&password=" + password, new WebService.CallbackDelegateResult(this.RegisterCallback));
+        WWWForm form = new WWWForm();
+        form.AddField("password", password);
+        this.Call("register?name=" + name + "&email=" + email, new WebService.CallbackDelegateResult(this.RegisterCallback), form.data);
     }
 
     /**
@@ -901,7 +903,9 @@ public class WebService : AbstractFact
     public void Command_WSLogin(string actor, string name, string password)
     {
         PlayerPrefs.SetString(Game.PLAYER_PREF_USER_NAME, name);
-        this.Call("login?name=" + name + "&password=" + password, new WebService.CallbackDelegateResult(this.LoginCallback));
+        WWWForm form = new WWWForm();
+        form.AddField("password", password);
+        this.Call("login?name=" + name, new WebService.CallbackDelegateResult(this.LoginCallback), form.data);
     }
 
     /**
@@ -1026,7 +1030,10 @@ public class WebService : AbstractFact
         // only allow if user is authenticated
         if (this.isAuthenticated)
         {
-            this.Call("changepassword?passwordold=" + passwordOld + "&passwordnew=" + passwordNew, new WebService.CallbackDelegateResult(this.ChangePasswordCallback));
+            WWWForm form = new WWWForm();
+            form.AddField("passwordold", passwordOld);
+            form.AddField("passwordnew", passwordNew);
+            this.Call("changepassword", new WebService.CallbackDelegateResult(this.ChangePasswordCallback), form.data);
         }
         else
         {
@@ -1150,9 +1157,9 @@ public class WebService : AbstractFact
      * @param CallbackDelegateResult callbackDelegate
      * @return void
      */
-    private void Call(string restCommand, WebService.CallbackDelegateResult callbackDelegate)
+    private void Call(string restCommand, WebService.CallbackDelegateResult callbackDelegate, byte[] postData = null)
     {
-        ww2t.game.StartCoroutine(this.CallURL(WebService.URL + restCommand, callbackDelegate));
+        ww2t.game.StartCoroutine(this.CallURL(WebService.URL + restCommand, callbackDelegate, postData));
     }
 
     /**
@@ -1162,7 +1169,7 @@ public class WebService : AbstractFact
      * @param CallbackDelegateResult callbackDelegate
      * @return IEnumerator
      */
-    private IEnumerator CallURL(string url, WebService.CallbackDelegateResult callbackDelegate)
+    private IEnumerator CallURL(string url, WebService.CallbackDelegateResult callbackDelegate, byte[] postData)
     {
         // make sure no concurrent request is being made (although that should not happen anyway)
         if (this.isRequestRunning == false || Time.time > this.timeOfLastRequest + 5.0f)
@@ -1171,7 +1178,7 @@ public class WebService : AbstractFact
             this.timeOfLastRequest = Time.time;
 
             this.headers[WebService.COOKIE] = WebService.WEBPY_SESSION_ID + this.sessionID;
-            WWW www = new WWW(url, null, this.headers);
+            WWW www = new WWW(url, postData, this.headers);
 
             yield return www;
 

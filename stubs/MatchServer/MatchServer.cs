@@ -1,13 +1,15 @@
-// Stand-in for WW2T's match server: answers WebService's HTTP calls on 127.0.0.1 from its own memory of users, sessions (the webpy_session_id cookie), matches and applications; it sends no mail.
+// Stand-in for WW2T's match server: answers WebService's HTTP calls on 127.0.0.1 (passwords in a posted form) from its own memory of users, sessions (the webpy_session_id cookie), matches and applications; it sends no mail.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using System.Threading;
+using System.Web;
 
 public class MatchServer {
 
@@ -45,7 +47,8 @@ public class MatchServer {
 				session = Guid.NewGuid().ToString("N");
 				sessions[session] = 0;
 			}
-			byte[] body = Encoding.UTF8.GetBytes(Answer(context.Request.Url.AbsolutePath.Trim('/'), context.Request.QueryString, session, context.Request.RemoteEndPoint.Address.ToString()));
+			NameValueCollection form = HttpUtility.ParseQueryString(new StreamReader(context.Request.InputStream).ReadToEnd());
+			byte[] body = Encoding.UTF8.GetBytes(Answer(context.Request.Url.AbsolutePath.Trim('/'), context.Request.QueryString, form, session, context.Request.RemoteEndPoint.Address.ToString()));
 			context.Response.AppendHeader("Set-Cookie", COOKIE + session + "; Path=/; HttpOnly");
 			context.Response.ContentType = "application/json";
 			context.Response.OutputStream.Write(body, 0, body.Length);
@@ -53,14 +56,14 @@ public class MatchServer {
 		}
 	}
 
-	string Answer(string path, NameValueCollection q, string session, string ip) {
+	string Answer(string path, NameValueCollection q, NameValueCollection form, string session, string ip) {
 		User me = users.Find(u => u.id == sessions[session]);
 		User named = users.Find(u => u.name == q["name"]);
 		Match m = matches.Find(x => x.id.ToString() == q["id"]);
 		Application a = applications.Find(x => x.id.ToString() == q["id"]);
 		switch (path) {
 			case "login":
-				if (named == null || named.password != q["password"]) return Error("Wrong user name or password");
+				if (named == null || named.password != form["password"]) return Error("Wrong user name or password");
 				sessions[session] = named.id;
 				return Ok(UserJson(named));
 			case "logout":
@@ -68,7 +71,7 @@ public class MatchServer {
 				return Ok("Logged out");
 			case "register":
 				if (named != null) return Error("User name " + q["name"] + " is taken already");
-				users.Add(new User { id = users.Count + 1, name = q["name"], email = q["email"], password = q["password"] });
+				users.Add(new User { id = users.Count + 1, name = q["name"], email = q["email"], password = form["password"] });
 				return Ok(q["name"]);
 			case "remind":
 			case "reverify":
@@ -80,8 +83,8 @@ public class MatchServer {
 			case "":
 				return Ok(UserJson(me));
 			case "changepassword":
-				if (me.password != q["passwordold"]) return Error("Wrong password");
-				me.password = q["passwordnew"];
+				if (me.password != form["passwordold"]) return Error("Wrong password");
+				me.password = form["passwordnew"];
 				return Ok(me.name);
 			case "match/create":
 				m = new Match { id = matches.Count + 1, scenario = q["scenario"], isRated = int.Parse(q["is_rated"]), hostRole = q["host_role"], host = me.id, dateCreated = Now() };

@@ -1,8 +1,9 @@
-// Stand-in for Unity's WWW: the HTTP GET request is made at once with the given headers; the answer's text, bytes, error and headers (names upper-cased, as Unity gives them) are kept.
+// Stand-in for Unity's WWW and WWWForm: the HTTP request (GET, or POST of the given form data) is made at once with the given headers; the answer's text, bytes, error and headers (names upper-cased, as Unity gives them) are kept.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Text;
 
 namespace UnityEngine {
@@ -17,7 +18,11 @@ namespace UnityEngine {
 
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) {
 			this.url = url;
-			HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, url);
+			HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+			if (postData != null) {
+				request.Content = new ByteArrayContent(postData);
+				request.Content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
+			}
 			if (headers != null) {
 				foreach (KeyValuePair<string, string> h in headers) {
 					request.Headers.TryAddWithoutValidation(h.Key, h.Value);
@@ -36,5 +41,15 @@ namespace UnityEngine {
 
 		public bool isDone { get { return true; } }
 		public void Dispose() { }
+	}
+
+	public class WWWForm {
+		List<string> fields = new List<string>();
+
+		public void AddField(string fieldName, string value) {
+			fields.Add(Uri.EscapeDataString(fieldName) + "=" + Uri.EscapeDataString(value));
+		}
+
+		public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", fields)); } }
 	}
 }
